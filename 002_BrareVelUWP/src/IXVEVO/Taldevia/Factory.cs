@@ -1,0 +1,18 @@
+using IXVEVO.Taldevia;
+using Taldevia.PCL.Common;
+using BrareVel.UWP;
+
+namespace IXVEVO.Taldevia
+{
+    public static class Factory
+    {
+        public static Api CreateUniqueInstance()
+        {
+#pragma warning disable CS0618, CA2000
+            // Every call returns an Api wrapping the same shared OsSpecific instance.
+            var instance = global::Taldevia.PCL.Common.Singleton<OsSpecific>.GetInstance();
+            return new Api(instance);
+#pragma warning restore CS0618, CA2000
+        }
+    }
+}
