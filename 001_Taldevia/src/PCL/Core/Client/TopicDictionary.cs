@@ -101,7 +101,7 @@ namespace Taldevia.PCL.Core.Client
         /// <returns>True, if the add was successful.</returns>
         internal bool Add(AbstractTopic topic)
         {
-            using (Log.DebugMethod(argList: "topic=" + topic))
+            using (Log.DebugMethod(parameters: "topic=" + topic))
             {
                 // TryAdd keeps the first topic for an id; adding a second topic with the same id
                 // returns false and leaves the existing one in place.
@@ -116,7 +116,7 @@ namespace Taldevia.PCL.Core.Client
         /// <returns>The topic for the given id, or null if it is unknown.</returns>
         internal AbstractTopic Lookup(TopicId topicId)
         {
-            using (Log.DebugMethod(argList: "topicId=" + topicId))
+            using (Log.DebugMethod(parameters: "topicId=" + topicId))
             {
                 AbstractTopic result;
 

@@ -11,7 +11,9 @@ namespace Taldevia.PCL.Core.Logging
         Error,
         Warning,
         Trace,
-        Debug
+        Debug,
+        /// <summary>Written whatever the verbosity, while logging is enabled.</summary>
+        None
     }
 
 }

@@ -34,7 +34,7 @@ namespace Taldevia.PCL.Eventing.EventingTasks
                 throw new System.ArgumentException("Moniker is not formatted correctly. Must be of form x-{orgname}_{codename}_task_{mycrazyname}/{version-1dot} (e.g. x-cscr_gotham_task_myname/18.1)", nameof(moniker));
             }
 
-            Dictionary = new PdsmqDictionary
+            Dictionary = new TaldeviaDictionary
 		    {
 		        {"moniker", moniker},
                 {"schema", SchemaNameAndVersion}

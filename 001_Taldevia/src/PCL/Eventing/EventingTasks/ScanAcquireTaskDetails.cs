@@ -119,7 +119,7 @@ namespace Taldevia.PCL.Eventing.EventingTasks
             // Feature flags are stored as a nested dictionary of strings. bool.ToString gives
             // "True" or "False", capitalized. A null features argument throws, and so would
             // duplicate keys.
-            Dictionary.Add("scan_acquire_features", new PdsmqDictionary(features.ToDictionary(p => p.Key, p => p.Value.ToString())));
+            Dictionary.Add("scan_acquire_features", new TaldeviaDictionary(features.ToDictionary(p => p.Key, p => p.Value.ToString())));
             Dictionary.Add("scan_acquire_itemtype", itemType.ToSchemaString());
             Dictionary.Add("scan_acquire_mimetype", mimeType.ToSchemaString());
             // Invariant culture keeps the count free of locale formatting.

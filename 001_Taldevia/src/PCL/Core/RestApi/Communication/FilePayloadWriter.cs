@@ -117,7 +117,7 @@ namespace Taldevia.PCL.Core.RestApi.Communication
 
                         Log.Debug("Payload lenght={0}",data.Length);
 
-                        using (Stream stream = file.OpenAsync(FileAccess.ReadAndWrite).Result)
+                        using (Stream stream = file.OpenAsync(PCLStorage.FileAccess.ReadAndWrite).Result)
                         {
                             // The stream opens at position zero, so seeking to the end is what
                             // turns the write into an append instead of overwriting earlier

@@ -37,13 +37,13 @@ namespace Taldevia.PCL.Core.RestApi.Communication
         /// Relative endpoints are presumably resolved against BaseUrl; body-less verbs take no
         /// string, POST and PUT send the body as a string.
         /// </summary>
-        Task<IHttpResponse> DeleteAsync(Uri endpoint, IDictionary<string, string> headers, CancellationToken cancellationToken);
+        Task<IHttpResponse> DeleteAsync(Uri endpoint, IDictionary<string, string> headers = null, CancellationToken cancellationToken = default(CancellationToken));
 
-        Task<IHttpResponse> GetAsync(Uri endpoint, IDictionary<string, string> headers, CancellationToken cancellationToken);
+        Task<IHttpResponse> GetAsync(Uri endpoint, IDictionary<string, string> headers = null, CancellationToken cancellationToken = default(CancellationToken));
 
-        Task<IHttpResponse> PostAsync(Uri endpoint, string body, IDictionary<string, string> headers, CancellationToken cancellationToken);
+        Task<IHttpResponse> PostAsync(Uri endpoint, string body, IDictionary<string, string> headers = null, CancellationToken cancellationToken = default(CancellationToken));
 
-        Task<IHttpResponse> PutAsync(Uri endpoint, string body, IDictionary<string, string> headers, CancellationToken cancellationToken);
+        Task<IHttpResponse> PutAsync(Uri endpoint, string body, IDictionary<string, string> headers = null, CancellationToken cancellationToken = default(CancellationToken));
     }
 
     /// <summary>
