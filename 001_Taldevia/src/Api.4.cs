@@ -3,10 +3,10 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using Taldevia.PCL;
 using Taldevia.PCL.Eventing;
-using Taldevia.PCL.Shared;
 using Taldevia.PCL.Tracking;
 using Taldevia.PCL.Core.RestApi;
 using Taldevia.PCL.Extra.Collection;
+using SessionTracker = Taldevia.PCL.Eventing.SessionTracker;
 
 namespace Taldevia
 {
@@ -188,7 +188,7 @@ namespace Taldevia
 					}
 
 					// send the info
-					await AutoTracker.Instance.PostDataAsync(deviceUsageData, queueNameOverride);
+					await AutoTracker.Instance.PostDataAsync(deviceUsageData, queueNameOverride ?? "dev_usage_ledm");
 				}
 				catch (Exception ex)
 				{
@@ -233,78 +233,6 @@ namespace Taldevia
 					// now send as artifact
 					await AutoTracker.Instance.PostDataAsync(dict, "sys_info_base");
 
-
-				}
-				catch (Exception ex)
-				{
-					ReportException(ex);
-				}
-			}
-		}
-
-		public async Task TrackAdAsync(AdType adType, string product, string name, string variant, string flow, string screenPath, string screenName, string mode, string controlName, IDictionary<string, string> localContext, string globalContext)
-		{
-			// Validation runs before the trace scope and outside the try, so an invalid ad call
-			// returns without a trace entry, and an exception thrown by a validator reaches the
-			// caller.
-			bool valid = true;
-			{
-				valid &= ValidateRequiredArg(product, nameof(product), RegexAdNames);
-				valid &= ValidateRequiredArg(name, nameof(name), RegexAdNames);
-				valid &= ValidateRequiredArg(variant, nameof(variant), RegexAdNames);
-
-				valid &= ValidateOptionalArg(screenName, nameof(screenName), RegexAdNames);
-				valid &= ValidateOptionalArg(mode, nameof(mode), RegexAdNames);
-				valid &= ValidateOptionalArg(controlName, nameof(controlName), RegexAdNames);
-				valid &= ValidateOptionalArg(screenPath, nameof(screenPath), RegexAdNames);
-				valid &= ValidateOptionalArg(flow, nameof(flow), RegexAdNames);
-
-
-				if (!valid)
-				{
-					return;
-				}
-			}
-
-
-			using (Log.TraceMethod($"product: {SafeEnquote(product)}, name: {SafeEnquote(name)}, variant: {SafeEnquote(variant)}, adType: {adType}"))
-			{
-				try
-				{
-					// alloc new artifact dictionary
-					IDictionary<string, string> trackerDictionary = new Dictionary<string, string>();
-
-					if (!IsNullOrWhiteSpace(controlName))
-					{
-						trackerDictionary.Add("ControlName", controlName);
-					}
-
-					if (!IsNullOrWhiteSpace(screenName))
-					{
-						trackerDictionary.Add("ScreenName", screenName);
-					}
-
-					if (!IsNullOrWhiteSpace(mode))
-					{
-						trackerDictionary.Add("Mode", mode);
-					}
-
-					// add local ctx to dictionary
-					if (localContext != null)
-					{
-						// Keys from localContext are added after ControlName, ScreenName and Mode,
-						// so a duplicate key (including one of those three names) makes Add throw;
-						// ReportException then catches it and the ad is never tracked.
-						foreach (string key in localContext.Keys)
-						{
-							// NOTE: could be null
-							trackerDictionary.Add(key, localContext[key] as string);
-						}
-					}
-
-
-					// track
-					await TrackModule.Instance.TrackAdAsync(Taldevia.PCL.Extra.Collection.TrackAdType.Impression, product, name, variant, flow, screenPath, trackerDictionary, globalContext);
 
 				}
 				catch (Exception ex)

@@ -9,10 +9,7 @@ namespace Taldevia
     using System.Collections.Generic;
     using System.Runtime.CompilerServices;
     using System.Threading.Tasks;
-    using Taldevia.PCL.Configuration;
     using Taldevia.PCL.Core.RestApi;
-    using Taldevia.PCL.Logging;
-    using Taldevia.PCL.Serialization;
     using Taldevia.PCL.Tracking;
     using Taldevia.PCL;
     using Taldevia.PCL.Eventing;
@@ -86,7 +83,7 @@ namespace Taldevia
                         if (!string.IsNullOrEmpty(mode)) source += "-" + mode;
                         source += "#" + controlName;
                         // The ad methods differ only in the event factory used below; the
-                        // validation and source building must stay identical across all three so
+                        // validation and source building must stay identical across all four so
                         // the same ad gets the same source key.
                         EventingAd ad = new EventingAd(source, new AdEventDetails(ToInternal(adType), product, name, variant));
                         EventContext context = CreateContext(localContext, globalContext);
@@ -227,6 +224,64 @@ namespace Taldevia
             }
         }
         /// <summary>
+        /// Records a 'viewed' event for the specified ad.
+        /// </summary>
+        /// <param name="adType">The ad type.</param>
+        /// <param name="product">The product name.</param>
+        /// <param name="name">The campaign name.</param>
+        /// <param name="variant">The campaign variant.</param>
+        /// <param name="flow">The clinical flow containing the source control.</param>
+        /// <param name="screenPath">The screen path containing the source control (relative to the 'flow').</param>
+        /// <param name="screenName">The screen name containing the source control (relative to the 'flow' and 'screenPath').</param>
+        /// <param name="mode">The screen mode containing the source control.</param>
+        /// <param name="controlName">The name of the source control.</param>
+        /// <param name="localContext">A set of name-value pairs providing additional details to be associated with the event.</param>
+        /// <param name="globalContext">Additional details about the current context in the form of a string.</param>
+        public async Task AdViewedAsync(AdType adType, string product, string name, string variant, string flow, string screenPath, string screenName, string mode, string controlName, IDictionary<string, string> localContext, string globalContext)
+        {
+            using (Log.TraceMethod($"adType: {adType}, product: {SafeEnquote(product)}, name: {SafeEnquote(name)}, variant: {SafeEnquote(variant)}, flow: {SafeEnquote(flow)}, screenPath: {SafeEnquote(screenPath)}, screenName: {SafeEnquote(screenName)}, mode: {SafeEnquote(mode)}, controlName: {SafeEnquote(controlName)}, localContext: {SafeSize(localContext)}, globalContext: {SafeEnquote(globalContext)}"))
+            {
+                try
+                {
+                    bool pass = true;
+                    //------------------------------
+                    // validate args
+                    //------------------------------
+                    if (!Enum.IsDefined(typeof(AdType), adType)) { pass &= ReportValidationErr($"invalid adType arg: {adType}"); }
+                    pass &= ValidateRequiredArg(product, nameof(product), RegexCampaignProductName);
+                    pass &= ValidateRequiredArg(name, nameof(name), RegexCampaignName);
+                    pass &= ValidateRequiredArg(variant, nameof(variant), RegexCampaignVariant);
+                    pass &= ValidateOptionalArg(flow, nameof(flow), RegexFlow);
+                    pass &= ValidateOptionalArg(screenPath, nameof(screenPath), RegexScreenPath);
+                    pass &= ValidateRequiredArg(screenName, nameof(screenName), RegexScreenName);
+                    pass &= ValidateOptionalArg(mode, nameof(mode), RegexMode);
+                    pass &= ValidateRequiredArg(controlName, nameof(controlName), RegexControlName);
+                    pass &= ValidateOptionalArg(globalContext, nameof(globalContext), RegexGlobalContext);
+                    //------------------------------
+                    // if no validation errors, send a tracking event
+                    //------------------------------
+                    if (pass)
+                    {
+                        string source = string.Empty;
+                        if (!string.IsNullOrEmpty(flow)) source += "/" + flow + ".flow";
+                        if (!string.IsNullOrEmpty(screenPath)) source += "/" + screenPath;
+                        source += "/" + screenName;
+                        if (!string.IsNullOrEmpty(mode)) source += "-" + mode;
+                        source += "#" + controlName;
+                        EventingAd ad = new EventingAd(source, new AdEventDetails(ToInternal(adType), product, name, variant));
+                        EventContext context = CreateContext(localContext, globalContext);
+                        EventingEvent eventingEvent = EventingUser.Viewed(ad, context);
+                        await AutoTracker.Instance.PostEventAsync(eventingEvent);
+                    }
+                }
+                catch (Exception e)
+                {
+                    // Failures are reported, never rethrown, so the returned task does not fault.
+                    ReportException(e);
+                }
+            }
+        }
+        /// <summary>
         /// Records a 'clicked' event for the specified button.
         /// </summary>
         /// <param name="flow">The clinical flow containing the source control.</param>
@@ -265,54 +320,6 @@ namespace Taldevia
                         EventingButton button = new EventingButton(source);
                         EventContext context = CreateContext(localContext, globalContext);
                         EventingEvent eventingEvent = EventingUser.Clicked(button, context);
-                        await AutoTracker.Instance.PostEventAsync(eventingEvent);
-                    }
-                }
-                catch (Exception e)
-                {
-                    // Failures are reported, never rethrown, so the returned task does not fault.
-                    ReportException(e);
-                }
-            }
-        }
-        /// <summary>
-        /// Records a 'check box changed' event for the specified check box.
-        /// </summary>
-        /// <param name="isChecked">A flag indicating whether the check box is checked.</param>
-        /// <param name="flow">The clinical flow containing the source control.</param>
-        /// <param name="screenPath">The screen path containing the source control (relative to the 'flow').</param>
-        /// <param name="screenName">The screen name containing the source control (relative to the 'flow' and 'screenPath').</param>
-        /// <param name="mode">The screen mode containing the source control.</param>
-        /// <param name="controlName">The name of the source control.</param>
-        /// <param name="localContext">A set of name-value pairs providing additional details to be associated with the event.</param>
-        /// <param name="globalContext">Additional details about the current context in the form of a string.</param>
-        public async Task CheckBoxChangedAsync(bool isChecked, string flow, string screenPath, string screenName, string mode, string controlName, IDictionary<string, string> localContext, string globalContext)
-        {
-            using (Log.TraceMethod($"isChecked: {isChecked}, flow: {SafeEnquote(flow)}, screenPath: {SafeEnquote(screenPath)}, screenName: {SafeEnquote(screenName)}, mode: {SafeEnquote(mode)}, controlName: {SafeEnquote(controlName)}, localContext: {SafeSize(localContext)}, globalContext: {SafeEnquote(globalContext)}"))
-            {
-                try
-                {
-                    // Non-short-circuit & so each bad argument is reported, not just the first;
-                    // the event is posted only when all six checks pass.
-                    if (ValidateOptionalArg(flow, nameof(flow), RegexFlow) &
-                        ValidateOptionalArg(screenPath, nameof(screenPath), RegexScreenPath) &
-                        ValidateRequiredArg(screenName, nameof(screenName), RegexScreenName) &
-                        ValidateOptionalArg(mode, nameof(mode), RegexMode) &
-                        ValidateRequiredArg(controlName, nameof(controlName), RegexControlName) &
-                        ValidateOptionalArg(globalContext, nameof(globalContext), RegexGlobalContext))
-                    {
-                        string source = string.Empty;
-                        // Same source layout as the other event methods, e.g. "/entry#save" when
-                        // flow, screenPath and mode are empty.
-                        if (!string.IsNullOrEmpty(flow)) source += "/" + flow + ".flow";
-                        if (!string.IsNullOrEmpty(screenPath)) source += "/" + screenPath;
-                        source += "/" + screenName;
-                        if (!string.IsNullOrEmpty(mode)) source += "-" + mode;
-                        source += "#" + controlName;
-                        EventContext context = CreateContext(localContext, globalContext);
-                        // isChecked is passed through unvalidated; it is a bool, so both values
-                        // are valid.
-                        EventingEvent eventingEvent = EventingUser.Changed(isChecked, source, null, context);
                         await AutoTracker.Instance.PostEventAsync(eventingEvent);
                     }
                 }

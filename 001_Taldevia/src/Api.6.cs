@@ -109,7 +109,7 @@ namespace Taldevia
         }
 
         /// <summary>
-        /// Records a hyperlink click. It uses the same path rules as the checkbox and text-box
+        /// Records a hyperlink click. It uses the same path rules as the checkbox and button
         /// methods, but the control part is prefixed with "url_".
         /// </summary>
         public static async Task HyperlinkClickedAsync(string flow, string screenPath, string screenName, string mode, string controlName, IDictionary<string, string> localContext, string globalContext)
@@ -227,48 +227,6 @@ namespace Taldevia
             catch (Exception ex)
             {
                 ReportException(ex, "ScreenDisplayedAsync");
-            }
-        }
-
-        /// <summary>
-        /// Records a change in a text box. Only the fact that it changed and its path are sent; the
-        /// text itself is not passed in.
-        /// </summary>
-        public static async Task TextBoxChangedAsync(string flow, string screenPath, string screenName, string mode, string controlName, IDictionary<string, string> localContext, string globalContext)
-        {
-            try
-            {
-                using (Log.TraceMethod($"flow: {SafeEnquote(flow)}, screenPath: {SafeEnquote(screenPath)}, screenName: {SafeEnquote(screenName)}, mode: {SafeEnquote(mode)}, controlName: {SafeEnquote(controlName)}, localContext: {SafeSize(localContext)}, globalContext: {SafeEnquote(globalContext)}"))
-                {
-                    if (ValidateOptionalArg(flow, "flow", RegexFlow, "TextBoxChangedAsync") & ValidateOptionalArg(screenPath, "screenPath", RegexScreenPath, "TextBoxChangedAsync") & ValidateRequiredArg(screenName, "screenName", RegexScreenName, "TextBoxChangedAsync") & ValidateOptionalArg(mode, "mode", RegexMode, "TextBoxChangedAsync") & ValidateRequiredArg(controlName, "controlName", RegexControlName, "TextBoxChangedAsync") & ValidateOptionalArg(globalContext, "globalContext", RegexGlobalContext, "TextBoxChangedAsync"))
-                    {
-                        string resource = string.Empty;
-                        if (!string.IsNullOrEmpty(flow))
-                        {
-                            resource = resource + "/" + flow + ".flow";
-                        }
-                        if (!string.IsNullOrEmpty(screenPath))
-                        {
-                            resource = resource + "/" + screenPath;
-                        }
-                        resource = (resource + "/" + screenName);
-                        if (!string.IsNullOrEmpty(mode))
-                        {
-                            resource = resource + "-" + mode;
-                        }
-                        // Uses a plain "#" like checkboxes, not the "#url_" prefix that hyperlinks
-                        // use.
-                        resource = resource + "#" + controlName;
-                        PCL.Eventing.EventingObjects.EventingTextBox textBox = new PCL.Eventing.EventingObjects.EventingTextBox(resource, null);
-                        PCL.Eventing.EventContext context = CreateContext(localContext, globalContext);
-                        PCL.Eventing.EventingEvent evt = PCL.Eventing.EventingActors.EventingUser.Changed(textBox, context);
-                        await PCL.Tracking.AutoTracker.Instance.PostEventAsync(evt);
-                    }
-                }
-            }
-            catch (Exception ex)
-            {
-                ReportException(ex, "TextBoxChangedAsync");
             }
         }
     }

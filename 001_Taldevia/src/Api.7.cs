@@ -3,8 +3,6 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using Taldevia.PCL.Core;
 using Taldevia.PCL.Core.Logging;
-using Taldevia.PCL.Configuration;
-using Taldevia.PCL.Core.PclFactories;
 using Taldevia.PCL.Eventing;
 using Taldevia.PCL.Eventing.EventingActors;
 using Taldevia.PCL.Eventing.EventingObjects;
@@ -117,7 +115,7 @@ namespace Taldevia
                 {
                     // Only scheme, host, port and path are kept, so query strings and fragments,
                     // which may hold personal data, never reach the log check or the event.
-                    var urlNoPii = url?.GetComponents(UriComponents.Host | UriComponents.Path | UriComponents.Port | UriComponents.Scheme, UriFormat.UriEscaped);
+                    var urlNoPii = UrlNoPii(url);
 
                     bool isValid = true;
                     //all args must be validated before usage
@@ -139,6 +137,55 @@ namespace Taldevia
             {
                 ReportException(ex);
             }
+        }
+
+
+        /// <summary>
+        /// Indicate that a URL has been loaded in a web control.
+        /// </summary>
+        /// <param name="url"></param>
+        /// <param name="localContext"></param>
+        /// <param name="globalContext"></param>
+        public async Task UrlLoadedInWebControlAsync(Uri url,
+                                                     IDictionary<string, string> localContext,
+                                                     string globalContext)
+        {
+            try
+            {
+                using (Log.TraceMethod($"url: {url?.ToString() ?? "(null)"}, localContext: {SafeSize(localContext)}, globalContext: {SafeEnquote(globalContext)}"))
+                {
+                    // Stripped and checked exactly as in UrlLaunchedAsync.
+                    var urlNoPii = UrlNoPii(url);
+
+                    bool isValid = true;
+                    //all args must be validated before usage
+                    isValid &= ValidateRequiredArg(urlNoPii , nameof(urlNoPii) , RegexUrlNoQuery  , nameof(UrlLoadedInWebControlAsync));
+                    isValid &= ValidateOptionalArg(globalContext , nameof(globalContext) , RegexGlobalContext , nameof(UrlLoadedInWebControlAsync));
+
+                    if (!isValid) { return; }
+
+                    var eventingUrl = new EventingUrl(urlNoPii);
+
+                    var eventContext = CreateContext(localContext, globalContext);
+
+                    var eventingEvent = EventingDevice.Displayed(eventingUrl, eventContext);
+
+                    await AutoTracker.Instance.PostEventAsync(eventingEvent).ConfigureAwait(false);
+                }
+            }
+            catch (Exception ex)
+            {
+                ReportException(ex);
+            }
+        }
+
+
+        /// <summary>
+        /// Keeps only scheme, host, port and path of url; null stays null.
+        /// </summary>
+        private static string UrlNoPii(Uri url)
+        {
+            return url?.GetComponents(UriComponents.Host | UriComponents.Path | UriComponents.Port | UriComponents.Scheme, UriFormat.UriEscaped);
         }
 
 
@@ -343,82 +390,6 @@ namespace Taldevia
                     await AutoTracker.Instance.PostEventAsync(eventingEvent).ConfigureAwait(false);
                     // Clearing the handle after posting makes a repeated completion call with the
                     // same handle fail the null check instead of posting twice.
-                    taskHandle.InitiatedEventingTask = null;
-                }
-            }
-            catch (Exception ex)
-            {
-                ReportException(ex);
-            }
-        }
-
-
-        /// <summary>
-        /// Indicate that the file send to task has completed.
-        /// </summary>
-        /// <param name="taskHandle">result of the FileSendToInitiated call</param>
-        /// <param name="taskResult"></param>
-        /// <param name="shortcutType">specifies the shortcut type</param>
-        /// <param name="shortcutVarianceType">specifies the type of variance to the shortcut</param>
-        /// <param name="mimeType">indicates the mime type being sent</param>
-        /// <param name="destinationType">specifies the destination type</param>
-        /// <param name="pages">how many pages in a print job</param>
-        public async Task FileSendToCompletedAsync(FileSendToTaskHandle taskHandle,
-                                                     string taskResult,
-                                                     FileShortcutType shortcutType,
-                                                     FileShortcutVarianceType shortcutVarianceType,
-                                                     FileMimeType mimeType,
-                                                     FileDestinationType destinationType,
-                                                     int pages)
-        {
-            try
-            {
-                using (Log.TraceMethod($"taskHandle: {taskHandle}, taskResult: {SafeEnquote(taskResult)}, shortcutType: {shortcutType}, shortcutVarianceType: {shortcutVarianceType}, mimeType: {mimeType}, destinationType: {destinationType}, pages: {pages}"))
-                {
-                    bool isValid = true;
-
-                    var fileSendToTask = taskHandle.InitiatedEventingTask as FileSendToTask;
-                    // A handle that was never initiated, was started for another task kind, or was
-                    // already completed holds no FileSendToTask, so the call is rejected here.
-                    if (fileSendToTask == null)
-                    {
-                        // Validation continues so that a bad taskResult is also reported in the
-                        // same call.
-                        isValid &= ReportValidationErr($"null or invalid {nameof(taskHandle)} arg");
-                    }
-
-                    //all args must be validated before usage
-                    isValid &=
-                        ValidateRequiredArg(taskResult        , nameof(taskResult)     , RegexTaskResult     , nameof(FileSendToCompletedAsync));
-
-
-
-                    if (!isValid) { return; }
-
-                    EventingEvent eventingEvent = null;
-                    // Only the three known result strings map to an event; any other value is
-                    // reported and nothing is posted, even though it passed the regex check.
-                    if (taskResult == FileSendToTask.TaskResult_Success)
-                    {
-                        eventingEvent = fileSendToTask.Completed();
-                    }
-                    else if (taskResult == FileSendToTask.TaskResult_Dismissed)
-                    {
-                        eventingEvent = fileSendToTask.Abandoned();
-                    }
-                    else if (taskResult == FileSendToTask.TaskResult_Error)
-                    {
-                        eventingEvent = fileSendToTask.Errored();
-                    }
-                    else
-                    {
-                        ReportValidationErr($"Unrecognized taskResult: {taskResult}");
-                        return;
-                    }
-
-                    await AutoTracker.Instance.PostEventAsync(eventingEvent).ConfigureAwait(false);
-                    // Clearing the handle after posting makes a second completion call with the
-                    // same handle fail validation instead of posting a duplicate event.
                     taskHandle.InitiatedEventingTask = null;
                 }
             }

@@ -1,5 +1,5 @@
 /*
- * Reports the start and end of client tasks (scan and image acquisition, software installs, file
+ * Reports the start and end of client tasks (image acquisition, software installs, file
  * downloads) as events posted to AutoTracker, and declares the public enums and handle structs
  * that callers use. Each Initiated method checks the optional globalContext, builds a context,
  * creates an eventing task, posts that task's initiated event and returns a handle that carries
@@ -20,55 +20,6 @@ namespace Taldevia
 {
     public partial class Api
     {
-        /// <summary>
-        /// 
-        /// </summary>
-        /// <param name="localContext">Local invocation parameters.  Caller must not pass restricted keywords.  Null is OK.</param>
-        /// <param name="globalContext">Semicolon-delimited list of key=value invocation parameters.  Caller must not pass restricted keywords.  Null is OK.</param>
-        /// <returns></returns>
-        public static async Task<ScanAcquireTaskHandle> ScanAcquireInitiatedAsync(IDictionary<string, string> localContext, string globalContext)
-        {
-            // The trace scope encloses the whole body, so it is disposed both on a normal return
-            // and after an exception has been caught and reported.
-            using (var method = Log.TraceMethod(string.Format("localContext: {0}, globalContext: {1}", SafeSize(localContext), SafeEnquote(globalContext)), "ScanAcquireInitiatedAsync"))
-            {
-                // The handle is created before any work, so a failed check or a thrown exception
-                // still returns a handle. Its task field then stays null, and the Completed
-                // methods' cast treats such a handle as invalid.
-                var handle = new ScanAcquireTaskHandle();
-                try
-                {
-                    // When this check fails, nothing is created or posted and the caller gets back
-                    // the handle with no task in it.
-                    if (ValidateOptionalArg(globalContext, "globalContext", Api.RegexGlobalContext, "ScanAcquireInitiatedAsync"))
-                    {
-                        // localContext gets no check of its own here; it goes into the context
-                        // together with globalContext.
-                        var context = CreateContext(localContext, globalContext);
-                        var t = new Taldevia.PCL.Eventing.EventingTasks.ScanAcquireTask(context);
-                        // The same task object is kept in the handle so that the Completed call
-                        // can build the finishing event from it.
-                        var initiatedEvent = t.Initiated();
-                        // ConfigureAwait(false) lets the continuation run on any thread instead of
-                        // the caller's synchronization context, so a UI caller that blocks on the
-                        // returned task does not deadlock.
-                        await AutoTracker.Instance.PostEventAsync(initiatedEvent).ConfigureAwait(false);
-                        // The task is stored only after the post finishes, so a post that throws
-                        // leaves the returned handle empty.
-                        handle.InitiatedEventingTask = t;
-                    }
-                }
-                catch (Exception e)
-                {
-                    // Exceptions are reported rather than rethrown, so usage reporting cannot
-                    // break the calling app; the caller gets the handle as it stood when the
-                    // failure happened.
-                    ReportException(e, "ScanAcquireInitiatedAsync");
-                }
-                return handle;
-            }
-        }
-
         /// <summary>
         /// Members take the implicit values 0 upward in declared order, so Unknown is 0 and is the
         /// default of an unset field of this type. Inserting a member in the middle renumbers every

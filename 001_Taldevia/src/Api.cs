@@ -10,8 +10,7 @@ using Taldevia.PCL.Core.Serialization;
 using Taldevia.PCL.Core.Utils;
 using Taldevia.PCL.Eventing;
 using Taldevia.PCL.Eventing.EventingTasks;
-using Taldevia.PCL.ServicesData;
-using Taldevia.PCL.Web;
+using SessionTracker = Taldevia.PCL.Eventing.SessionTracker;
 
 namespace Taldevia
 {
@@ -35,7 +34,6 @@ namespace Taldevia
         /// </summary>
         static string _globalContext;
 
-        static readonly LogHelper Log;
         
         /// <summary>
         /// Sets up the process-wide OS hooks, logger and settings singletons. The OS hook is

@@ -88,6 +88,15 @@ namespace Taldevia.PCL.Eventing.EventingActors
             return new EventingEvent(ActorUser, ActionUnchecked, checkbox, context);
         }
 
+        /// <summary>Creates a 'user viewed ad' <see cref="EventingEvent"/> instance.</summary>
+        /// <param name="ad">The object of the Event, embodied as an EventingAd instance.</param>
+        /// <param name="context">The Event Context embodied as an EventContext instance.</param>
+        /// <returns>An eventing event object that describes the event 'user viewed ad'.</returns>
+        public static EventingEvent Viewed(EventingAd ad, EventContext context = null)
+        {
+            return new EventingEvent(ActorUser, ActionViewed, ad, context);
+        }
+
 
         /// <summary>
         /// These strings are written into each recorded event, so renaming them alters the stored
@@ -98,6 +107,7 @@ namespace Taldevia.PCL.Eventing.EventingActors
         private const string ActionClosed = "closed";
         private const string ActionSubmitted = "submitted";
         private const string ActionUnchecked = "unchecked";
+        private const string ActionViewed = "viewed";
         private const string ActorUser = "user";
         private const string ObjectForm = "form";
     }
