@@ -87,7 +87,7 @@ namespace BrareVel.UWP
                     // Manufacturer comes from the device node of the interface, not from the
                     // container.
                     var rootDevice = await _devicesEnum.PnpObjectCreateFromIdAsync(
-                        Windows.Devices.Enumeration.Pnp.PnpObjectType.DeviceNode,
+                        Windows.Devices.Enumeration.Pnp.PnpObjectType.Device,
                         d.Properties[DeviceInfoVocabulary.DeviceInstanceId].ToString(),
                         new[] { DeviceInfoVocabulary.Manufacturer, DeviceInfoVocabulary.ParentInstanceId }).ConfigureAwait(false);
 
@@ -98,7 +98,7 @@ namespace BrareVel.UWP
                     //  of the object we found using PnpObjectFindAll.
 
                     var displayDriver = await _devicesEnum.PnpObjectCreateFromIdAsync(
-                        Windows.Devices.Enumeration.Pnp.PnpObjectType.DeviceNode,
+                        Windows.Devices.Enumeration.Pnp.PnpObjectType.Device,
                         rootDevice.Properties[DeviceInfoVocabulary.ParentInstanceId].ToString(),
                         new[] { DeviceInfoVocabulary.Enumerator, DeviceInfoVocabulary.DriverVersion, DeviceInfoVocabulary.DriverCoinstaller }).ConfigureAwait(false);
 
@@ -126,7 +126,7 @@ namespace BrareVel.UWP
                     // WSDPNPPropertykey = WSDPNPProvider.DevicePropertyGlobalIdentity.fmtid: 656A3BB3-ECC0-43FD-8477-4AE0404A96CD, pid: 4096
                     // WSDPNPProvider.DevicePropertyGlobalIdentity - Specifies the GlobalIdentity property on the container device.The PKEY is WSDPNPPropertyKeys.WSDPNPPropertyKey_GlobalIdentity.It is type VT_UI4.
                     var wsdDevice = await _devicesEnum.PnpObjectCreateFromIdAsync(
-                        Windows.Devices.Enumeration.Pnp.PnpObjectType.DeviceNode,
+                        Windows.Devices.Enumeration.Pnp.PnpObjectType.Device,
                         instanceIdStr,
                         DeviceInfoVocabulary.RequestedWsdPnpProperties).ConfigureAwait(false);
 
@@ -194,7 +194,7 @@ namespace BrareVel.UWP
         public async Task<bool> IsBatteryOnSystemAsync()
         {
             var rootContainers = await _devicesEnum.PnpObjectFindAllAsync(
-                Windows.Devices.Enumeration.Pnp.PnpObjectType.DeviceNode,
+                Windows.Devices.Enumeration.Pnp.PnpObjectType.Device,
                 new[] { DeviceInfoVocabulary.ClassGuid },
                 DeviceInfoVocabulary.RootContainerSelector).ConfigureAwait(false);
 

@@ -106,6 +106,11 @@ namespace BrareVel.UWP
         public static string PrinterPortName => "System.DeviceInterface.PrinterPortName";
 
         /// <summary>
+        /// The properties read from the WSD node that InstanceIdSelector leads to.
+        /// </summary>
+        public static IReadOnlyList<string> RequestedWsdPnpProperties => _requestedWsdPnpProperties;
+
+        /// <summary>
         /// Used to get a device with the ID of "{00000000-0000-0000-FFFF-FFFFFFFFFFFF}"
         /// </summary>
         public static string RootContainerSelector => "System.Devices.ContainerId:=\"{00000000-0000-0000-FFFF-FFFFFFFFFFFF}\"";
@@ -114,6 +119,6 @@ namespace BrareVel.UWP
         /// Backing field for RequestedWsdPnpProperties, which is passed as the property list for
         /// the WSD node lookup.
         /// </summary>
-        private static IReadOnlyList<string> _requestedWsdPnpProperties;
+        private static IReadOnlyList<string> _requestedWsdPnpProperties = new[] { PnpxGlobalIdentity };
     }
 }

@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
+using System.Threading.Tasks;
 using Taldevia.PCL;
 using Taldevia.PCL.Common;
 using Taldevia.PCL.Core.Anonymization;
@@ -57,6 +58,11 @@ namespace BrareVel.UWP
             return new Mutex(owned, name);
         }
 
+        public string GetAppVersion()
+        {
+            return Assembly.GetEntryAssembly()?.GetName().Version?.ToString() ?? "unknown";
+        }
+
         public string GetConfigFilePath()
         {
             return Package.Current.InstalledLocation.Path;
@@ -67,14 +73,14 @@ namespace BrareVel.UWP
             return Package.Current.DisplayName;
         }
 
-        public string GetLocalApplicationData()
+        public string GetLocalSettingsFolder()
         {
             return ApplicationData.Current.LocalFolder.Path;
         }
 
-        public IDictionary<string, string> GetPcSysInfo()
+        public Task<IDictionary<string, string>> GetPcSysInfoAsync()
         {
-            using (Log.DebugMethod(null, nameof(GetPcSysInfo)))
+            using (Log.DebugMethod(null, nameof(GetPcSysInfoAsync)))
             {
                 // Each getter runs in the order listed. GetOsScreenResolution waits on the UI
                 // dispatcher, so calling this method from the UI thread would block waiting on
@@ -96,19 +102,19 @@ namespace BrareVel.UWP
                     ["pc_category"] = GetPcCategory(),
                     ["pc_sku"] = GetPcSku()
                 };
-                return info;
+                return Task.FromResult<IDictionary<string, string>>(info);
             }
         }
 
-        public IList<IDictionary<string, string>> GetPcSysPrintQueueInfo()
+        public async Task<IList<IDictionary<string, string>>> GetPcSysPrintQueueInfoAsync()
         {
-            using (Log.DebugMethod(null, nameof(GetPcSysPrintQueueInfo)))
+            using (Log.DebugMethod(null, nameof(GetPcSysPrintQueueInfoAsync)))
             {
                 var queues = new List<IDictionary<string, string>>();
                 var deviceInfo = new DeviceInfo(null);
-                // Blocks on the async printer enumeration with .Result. A failure there surfaces
-                // as an AggregateException, and nothing in this method catches it.
-                IList<IDictionary<PrinterInfo, string>> printers = deviceInfo.GetInstalledPrintersAsync().Result;
+                // A failure in the printer enumeration is not caught here: it faults the returned
+                // task.
+                IList<IDictionary<PrinterInfo, string>> printers = await deviceInfo.GetInstalledPrintersAsync();
                 if (printers != null)
                 {
                     // Each printer becomes one flat dictionary. An empty printer list gives an

@@ -1,4 +1,4 @@
-using IXVEVO.Taldevia;
+using Api = global::Taldevia.Api;
 using Taldevia.PCL.Common;
 using BrareVel.UWP;
 

@@ -392,7 +392,7 @@ namespace Taldevia.PCL.Core.RestApi
                             // The server's verdict on the queue name is reported with the rejected
                             // name in the message.
                             throw new InvalidNameException(
-                                string.Format(Resources.QueueNameRejectedByServer, queueName), ex);
+                                string.Format(Resources.QueueNameRejectedByServer, queueName, BaseUrl), ex);
 
                         case ServerError.ObjectAlreadyExists:
                             throw new ObjectExistsException(
