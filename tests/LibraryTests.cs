@@ -124,5 +124,17 @@ namespace Taldevia.Tests
             var data = new System.Collections.Generic.Dictionary<string, string> { { "app_session_uuid", "mine" } };
             Assert.Equal("app_session_uuid", Assert.Throws<DuplicateKeyException>(() => serializer.Serialize(data)).Key);
         }
+
+        [Fact]
+        public async Task BatchTimerWaitsItsTimeout()
+        {
+            var fired = new TaskCompletionSource<bool>();
+            using (new Taldevia.PCL.Core.Client.Buffered.Timer(() => fired.TrySetResult(true), 1000))
+            {
+                await Task.Delay(300);
+                Assert.False(fired.Task.IsCompleted);
+                Assert.Same(fired.Task, await Task.WhenAny(fired.Task, Task.Delay(5000)));
+            }
+        }
     }
 }

@@ -1,7 +1,7 @@
 /*
- * Starts the given action on a new task as soon as the timer is constructed, and keeps a
- * cancellation token source that cancels itself after timeout milliseconds. Cancel cancels that
- * source and then waits on the task with its token. Dispose releases the source once and sets it
+ * Runs the given action on a task once timeout milliseconds have passed since the timer was
+ * constructed, unless it is cancelled first. Cancel cancels the token source of that wait and then
+ * waits on the task with its token. Dispose releases the source once and sets it
  * to null, so repeated calls do nothing.
  */
 namespace Taldevia.PCL.Core.Client.Buffered
@@ -28,9 +28,9 @@ namespace Taldevia.PCL.Core.Client.Buffered
         {
             // The timeout is converted with TimeSpan.FromMilliseconds, so 1500 means one and a
             // half seconds.
-            _cts = new CancellationTokenSource(TimeSpan.FromMilliseconds(timeout));
-            _task = new Task(elapsed);
-            _task.Start();
+            _cts = new CancellationTokenSource();
+            _task = Task.Delay(TimeSpan.FromMilliseconds(timeout), _cts.Token)
+                .ContinueWith(t => elapsed(), TaskContinuationOptions.OnlyOnRanToCompletion);
         }
 
         /// <summary>
