@@ -86,8 +86,9 @@ namespace Taldevia.Tests
                 await Host.Api.ShutdownAsync(10000);
                 await Host.Api.StartupAsync("ApiJobs", Api.WhyType.ViewDeviceSupplies, Api.HowType.HP123, true, true);
             }));
+            Assert.Equal(2, posted[Events].Count);
             Assert.Equal("stopped", (string)posted[Events][0]["app_event_action"]);
-            var started = posted[Events].Last();
+            var started = posted[Events][1];
             AssertEvent(started, "app", "started", "session", "/view_device_supplies/hp123");
             Assert.Equal(("ApiJobs", "0"), ((string)started["app_event_subsession_label"], (string)started["app_event_subsession_seqnum"]));
             Assert.Equal("sys_info_base/1.2.1", (string)Assert.Single(posted["sys_info_base"])["schema"]);

@@ -1,11 +1,13 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading.Tasks;
 using System.Xml.Linq;
 using Taldevia.PCL;
 using Taldevia.PCL.Core.RestApi;
 using Taldevia.PCL.Core.RestApi.Exceptions;
+using Taldevia.PCL.Core.Serialization;
 using Taldevia.PCL.Eventing.EventingActors;
 using Taldevia.PCL.Eventing.EventingObjects;
 using Taldevia.PCL.Tracking;
@@ -71,6 +73,22 @@ namespace Taldevia.Tests
             Assert.Empty(await Host.Posted("app_eventinfo", PostButtonEvent));
             await Tracker.ResumeAsync();
             Assert.Single(await Host.Posted("app_eventinfo", PostButtonEvent));
+        }
+
+        [Fact]
+        public async Task AnExpiredSessionIsPostedWithTheOldSessionId()
+        {
+            await Host.StartAsync();
+            var serializer = (JsonSerializer)typeof(AutoTracker).GetField("_serializer", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Tracker);
+            var session = (string)Assert.Single(await Host.Posted("app_eventinfo", PostButtonEvent))["app_session_uuid"];
+            serializer.SessionIdTimeoutMsec = 10;
+            await Task.Delay(50);
+            var events = await Host.Posted("app_eventinfo", PostButtonEvent);
+            serializer.SessionIdTimeoutMsec = 1800000;
+
+            Assert.Equal(new[] { "expired", "clicked" }, events.Select(e => (string)e["app_event_action"]));
+            Assert.Equal(session, (string)events[0]["app_session_uuid"]);
+            Assert.NotEqual(session, (string)events[1]["app_session_uuid"]);
         }
 
         [Fact]
