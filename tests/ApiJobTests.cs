@@ -19,7 +19,6 @@ namespace Taldevia.Tests
     public class ApiJobTests
     {
         const string Events = "app_eventinfo";
-        const string PnpFile = "WINDOWS_STUB_PNP_FILE";
         const string PrinterUuid = "5d4c3b2a-1f0e-4d9c-8b7a-6f5e4d3c2b1a";
 
         static readonly Dictionary<string, string> Local = new Dictionary<string, string> { { "tab", "2" } };
@@ -38,34 +37,9 @@ namespace Taldevia.Tests
                 .Skip(before[q]).Select(m => JObject.Parse(m.Text)).ToList());
         }
 
-        /// <summary>
-        /// What the logger wrote while the job ran.
-        /// </summary>
-        static async Task<string> Logged(Func<Task> job)
+        static Task WithSamplePrinters(Func<Task> job)
         {
-            var file = Path.Combine(OsSpecificGlobal.Instance.GetTempFolder(), OsSpecificGlobal.Instance.GetExecutableName() + ".Taldevia.log");
-            Logger.Flush();
-            var start = File.Exists(file) ? new FileInfo(file).Length : 0;
-            await job();
-            Logger.Flush();
-            using (var stream = new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
-            {
-                stream.Seek(start, SeekOrigin.Begin);
-                return new StreamReader(stream).ReadToEnd();
-            }
-        }
-
-        static async Task WithSamplePrinters(Func<Task> job)
-        {
-            Environment.SetEnvironmentVariable(PnpFile, PlatformTests.SamplePrinters());
-            try
-            {
-                await job();
-            }
-            finally
-            {
-                Environment.SetEnvironmentVariable(PnpFile, null);
-            }
+            return Host.WithPnpFile(Host.SamplePrinters(), async () => { await job(); return true; });
         }
 
         static void AssertEvent(JObject evt, string actor, string action, string obj, string label)
@@ -130,7 +104,7 @@ namespace Taldevia.Tests
             Host.Api.SetGlobalContext("");
             Assert.Equal("Acme LaserJet 100", ModelName(Assert.Single(await Host.Posted(Events, Click))));
 
-            var log = await Logged(() =>
+            var log = await Host.Logged(() =>
             {
                 Host.Api.SetLocalSubfolderPath("Another.App");
                 return Task.CompletedTask;
@@ -344,7 +318,7 @@ namespace Taldevia.Tests
         {
             await Host.StartAsync();
             Dictionary<string, List<JObject>> posted = null;
-            var log = await Logged(async () => posted = await PostedAnywhere(async () =>
+            var log = await Host.Logged(async () => posted = await PostedAnywhere(async () =>
             {
                 await Api.ScreenDisplayedAsync(null, null, "", null, Local, null);
                 await Host.Api.DeviceConfigCompletedAsync(default(Api.DeviceConfigTaskHandle), "success", Api.ConfigurationSettingType.Unknown);

@@ -10,6 +10,7 @@ using MessageQueueStub;
 using Newtonsoft.Json.Linq;
 using Taldevia;
 using Taldevia.PCL;
+using Taldevia.PCL.Core.Logging;
 using Taldevia.PCL.Core.Utils;
 using Xunit;
 
@@ -26,6 +27,8 @@ namespace Taldevia.Tests
     {
         public const string Project = "local-project";
 
+        const string PnpFile = "WINDOWS_STUB_PNP_FILE";
+
         public static readonly string[] Queues =
             { "app_eventinfo", "sys_info_base", "sys_printer_queueinfo", "sys_printer_discoverylist", "dev_usage_ledm" };
 
@@ -35,7 +38,7 @@ namespace Taldevia.Tests
 
         static Host()
         {
-            Environment.SetEnvironmentVariable("WINDOWS_STUB_PNP_FILE", null);
+            Environment.SetEnvironmentVariable(PnpFile, null);
             Api = Factory.CreateUniqueInstance();
             var localFolder = Path.Combine(OsSpecificGlobal.Instance.GetLocalSettingsFolder(), "IXVEVO", "Taldevia.Tests");
             if (Directory.Exists(localFolder))
@@ -77,6 +80,47 @@ namespace Taldevia.Tests
             await job();
             await Api.FlushAsync(10000);
             return Server.GetMessages(Project, queue).Skip(before).Select(m => JObject.Parse(m.Text)).ToList();
+        }
+
+        public static string SamplePrinters()
+        {
+            var dir = new DirectoryInfo(AppContext.BaseDirectory);
+            while (!File.Exists(Path.Combine(dir.FullName, "Taldevia.slnx")))
+                dir = dir.Parent;
+            return Path.Combine(dir.FullName, "stubs", "Windows", "printers.sample.json");
+        }
+
+        /// <summary>
+        /// Runs the job with the Windows stand-in serving the PnP objects of the file (none for null).
+        /// </summary>
+        public static async Task<T> WithPnpFile<T>(string file, Func<Task<T>> job)
+        {
+            Environment.SetEnvironmentVariable(PnpFile, file);
+            try
+            {
+                return await job();
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable(PnpFile, null);
+            }
+        }
+
+        /// <summary>
+        /// What the logger wrote to its file while the job ran.
+        /// </summary>
+        public static async Task<string> Logged(Func<Task> job)
+        {
+            var file = Path.Combine(OsSpecificGlobal.Instance.GetTempFolder(), OsSpecificGlobal.Instance.GetExecutableName() + ".Taldevia.log");
+            Logger.Flush();
+            var start = File.Exists(file) ? new FileInfo(file).Length : 0;
+            await job();
+            Logger.Flush();
+            using (var stream = new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+            {
+                stream.Seek(start, SeekOrigin.Begin);
+                return new StreamReader(stream).ReadToEnd();
+            }
         }
     }
 }

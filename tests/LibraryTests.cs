@@ -52,14 +52,14 @@ namespace Taldevia.Tests
         }
 
         [Fact]
-        public void LoggerEnabledByItsConfigWritesToItsFile()
+        public async Task LoggerEnabledByItsConfigWritesToItsFile()
         {
             var text = "logged " + Guid.NewGuid();
-            new LogHelper(typeof(LibraryTests).FullName).Warn(text);
-            Logger.Flush();
-            var file = Path.Combine(OsSpecificGlobal.Instance.GetTempFolder(), OsSpecificGlobal.Instance.GetExecutableName() + ".Taldevia.log");
-            using (var reader = new StreamReader(new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
-                Assert.Contains(text, reader.ReadToEnd());
+            Assert.Contains(text, await Host.Logged(() =>
+            {
+                new LogHelper(typeof(LibraryTests).FullName).Warn(text);
+                return Task.CompletedTask;
+            }));
         }
 
         [Fact]

@@ -19,25 +19,9 @@ namespace Taldevia.Tests
             Assert.NotNull(Host.Api);
         }
 
-        internal static string SamplePrinters()
+        static Task<System.Collections.Generic.IList<System.Collections.Generic.IDictionary<string, string>>> PrintQueues(string file)
         {
-            var dir = new DirectoryInfo(AppContext.BaseDirectory);
-            while (!File.Exists(Path.Combine(dir.FullName, "Taldevia.slnx")))
-                dir = dir.Parent;
-            return Path.Combine(dir.FullName, "stubs", "Windows", "printers.sample.json");
-        }
-
-        static async Task<System.Collections.Generic.IList<System.Collections.Generic.IDictionary<string, string>>> PrintQueues(string file)
-        {
-            Environment.SetEnvironmentVariable("WINDOWS_STUB_PNP_FILE", file);
-            try
-            {
-                return await OsSpecificGlobal.Instance.GetPcSysPrintQueueInfoAsync();
-            }
-            finally
-            {
-                Environment.SetEnvironmentVariable("WINDOWS_STUB_PNP_FILE", null);
-            }
+            return Host.WithPnpFile(file, () => OsSpecificGlobal.Instance.GetPcSysPrintQueueInfoAsync());
         }
 
         [Fact]
@@ -56,7 +40,7 @@ namespace Taldevia.Tests
         {
             Assert.Empty(await PrintQueues(null));
 
-            var queues = await PrintQueues(SamplePrinters());
+            var queues = await PrintQueues(Host.SamplePrinters());
             Assert.Equal(2, queues.Count);
             Assert.All(queues, q => Assert.Equal("sys_printer_queueinfo/1.1.0", q["schema"]));
             var usb = queues.Single(q => q["sys_printer_queue_connectiontype"] == "usb");
@@ -71,7 +55,7 @@ namespace Taldevia.Tests
         [Fact]
         public async Task PrinterWhoseLookupFailsIsDropped()
         {
-            var objects = JArray.Parse(File.ReadAllText(SamplePrinters()));
+            var objects = JArray.Parse(File.ReadAllText(Host.SamplePrinters()));
             var orphan = (JObject)objects[0].DeepClone();
             orphan["id"] = orphan["id"].ToString().Replace("0001-4000", "0009-4000");
             orphan["properties"]["System.Devices.ContainerId"] = "{99999999-1d2e-4f50-8a9b-0c1d2e3f4a5b}";
