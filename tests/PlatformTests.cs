@@ -53,9 +53,11 @@ namespace Taldevia.Tests
         }
 
         [Fact]
-        public async Task PrinterWhoseLookupFailsIsDropped()
+        public async Task PrinterWhoseLookupFailsIsDroppedOneWithEmptyListsIsKept()
         {
             var objects = JArray.Parse(File.ReadAllText(Host.SamplePrinters()));
+            objects[1]["properties"]["System.Devices.AppPackageFamilyName"] = new JArray();
+            objects[3]["properties"]["{A8B865DD-2E3D-4094-AD97-E593A70C75D6},11"] = new JArray();
             var orphan = (JObject)objects[0].DeepClone();
             orphan["id"] = orphan["id"].ToString().Replace("0001-4000", "0009-4000");
             orphan["properties"]["System.Devices.ContainerId"] = "{99999999-1d2e-4f50-8a9b-0c1d2e3f4a5b}";

@@ -80,9 +80,8 @@ namespace BrareVel.UWP
                     // The property is documented as a string array, so any other runtime type
                     // yields null rather than throwing.
                     var packageFamilyName = packageFamilyNames as string[];
-                    // Only the first package family name is kept; an empty array would throw
-                    // IndexOutOfRangeException, which is not caught here.
-                    propertiesFromCallerDevice[PrinterInfo.AppPackageFamilyName] = packageFamilyName?[0];
+                    // Only the first package family name is kept; an empty array gives null.
+                    propertiesFromCallerDevice[PrinterInfo.AppPackageFamilyName] = packageFamilyName?.FirstOrDefault();
 
                     // Manufacturer comes from the device node of the interface, not from the
                     // container.
@@ -113,7 +112,7 @@ namespace BrareVel.UWP
                     displayDriver.Properties.TryGetValue(DeviceInfoVocabulary.DriverCoinstaller, out object driverCoinstaller);
                     var coInstallers = driverCoinstaller as string[];
                     // Only the first coinstaller entry is kept, as with the package family names.
-                    propertiesFromCallerDevice[PrinterInfo.CoInstaller] = coInstallers?[0];
+                    propertiesFromCallerDevice[PrinterInfo.CoInstaller] = coInstallers?.FirstOrDefault();
 
                     //  Get the properties that we want from the container node.  Note that we could have many WSD devices enumerated by PnpObjectFindAll.  We need to update the container
                     //  search to find WSD devices in this container based up the ID of the container.  If we know the container ID we can get the identity used by the conainer.  WSD added

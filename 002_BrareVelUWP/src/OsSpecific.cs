@@ -230,7 +230,6 @@ namespace BrareVel.UWP
                 IAsyncAction action = dispatcher.RunAsync(CoreDispatcherPriority.Normal, () =>
                 {
                     DisplayInformation displayInfo = DisplayInformation.GetForCurrentView();
-                    double scale = displayInfo.RawPixelsPerViewPixel;
                     TypeInfo typeInfo = typeof(DisplayInformation).GetTypeInfo();
                     // The screen size properties are found by name through reflection rather than
                     // referenced directly. If either one is absent, First throws and the method
@@ -240,9 +239,9 @@ namespace BrareVel.UWP
                         .ToArray();
                     object width = rawPixelProperties.Where(p => p.Name.Contains("Width")).First().GetValue(displayInfo);
                     object height = rawPixelProperties.Where(p => p.Name.Contains("Height")).First().GetValue(displayInfo);
-                    // The raw-pixel size is multiplied by the view scale. With 1920x1080 and a
-                    // scale of 1.5, that gives 2880x1620.
-                    var size = new Size(Convert.ToDouble(width) * scale, Convert.ToDouble(height) * scale);
+                    // The raw-pixel size is already the physical resolution, so no view scale is
+                    // applied; a 1920x1080 screen gives 1920x1080.
+                    var size = new Size(Convert.ToDouble(width), Convert.ToDouble(height));
                     // The lambda writes to the captured result, which only holds a value after the
                     // wait below completes.
                     result = size.ToString();

@@ -39,8 +39,6 @@ namespace Windows.Graphics.Display
             throw new InvalidOperationException("There is no current view: this process has no window.");
         }
 
-        public double RawPixelsPerViewPixel { get; }
-
         public uint ScreenWidthInRawPixels { get; }
 
         public uint ScreenHeightInRawPixels { get; }
