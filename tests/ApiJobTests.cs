@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
@@ -70,7 +71,8 @@ namespace Taldevia.Tests
 
             var count = Host.Server.GetMessages(Host.Project, Events).Count;
             await Click();
-            await Host.Api.FlushAsync(10000);
+            // A timeout of 0 waits without limit.
+            await Host.Api.FlushAsync(0);
             Assert.Equal(count + 1, Host.Server.GetMessages(Host.Project, Events).Count);
 
             await Host.Api.ShutdownAsync(10000);
@@ -263,10 +265,18 @@ namespace Taldevia.Tests
         [Fact]
         public async Task PrintBasicTaskIsInitiatedThenCompleted()
         {
+            static Task Complete(Api.PrintBasicTaskHandle h, string paperSize) => Host.Api.PrintBasicCompletedAsync(h, "success",
+                Api.PrintSubsystemType.Ipp, Api.PrintItemType.PhotoSingle, Api.PrintMimeType.Image, Api.PrintPageSizeType.Size4x6, paperSize, 3);
             AssertDetails(await TaskDetails("task_print_basic",
                 () => Host.Api.PrintBasicInitiatedAsync(Local, "Contoso OfficeJet 200"),
-                h => Host.Api.PrintBasicCompletedAsync(h, "success", Api.PrintSubsystemType.Ipp, Api.PrintItemType.PhotoSingle,
-                    Api.PrintMimeType.Image, Api.PrintPageSizeType.Size4x6, "Letter", 3)),
+                async h =>
+                {
+                    // A paper size that ends in a control character is refused at once, and the
+                    // task still completes.
+                    var refused = Task.Run(() => Complete(h, "Custom.210x297mm.Borderless.Glossy.Photo.Paper\t"));
+                    Assert.Same(refused, await Task.WhenAny(refused, Task.Delay(5000)));
+                    await Complete(h, "Letter");
+                }),
                 "{schema:'app_event_task_print_basic/1.0.0',print_basic_subsystem:'ipp',print_basic_type:'photo/single'," +
                 "print_basic_mimetype:'image/*',print_basic_size:'size_4x6',print_basic_papersize:'Letter',print_basic_pages:'3'}");
         }
@@ -306,6 +316,8 @@ namespace Taldevia.Tests
         [Fact]
         public async Task ImageAcquireTaskIsInitiatedThenCompleted()
         {
+            // The megapixels keep their dot where the culture writes a decimal comma.
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
             AssertDetails(await TaskDetails("task_image_acquire",
                 () => Api.ImageAcquireInitiatedAsync(Local, "Contoso OfficeJet 200"),
                 h => Api.ImageAcquireCompletedAsync(h, Api.ImageItemType.Photo, 2.5f, Api.ImageSource.Camera, Api.ImageMimeType.ImagePng, 1, "success")),

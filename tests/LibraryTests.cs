@@ -115,6 +115,11 @@ namespace Taldevia.Tests
             var third = JObject.Parse(serializer.Serialize(data));
             Assert.NotEqual((string)first["app_session_uuid"], (string)third["app_session_uuid"]);
             Assert.Equal("Started Expired Started ", changes);
+
+            serializer.SessionIdTimeoutMsec = 1800000;
+            serializer.ManageSessionId = false;
+            serializer.ManageSessionId = true;
+            Assert.NotNull((string)JObject.Parse(serializer.Serialize(data))["app_session_uuid"]);
         }
 
         [Fact]
@@ -126,7 +131,7 @@ namespace Taldevia.Tests
         }
 
         [Fact]
-        public async Task BatchTimerWaitsItsTimeout()
+        public async Task BatchTimerWaitsItsTimeoutAndCancelStopsIt()
         {
             var fired = new TaskCompletionSource<bool>();
             using (new Taldevia.PCL.Core.Client.Buffered.Timer(() => fired.TrySetResult(true), 1000))
@@ -134,6 +139,14 @@ namespace Taldevia.Tests
                 await Task.Delay(300);
                 Assert.False(fired.Task.IsCompleted);
                 Assert.Same(fired.Task, await Task.WhenAny(fired.Task, Task.Delay(5000)));
+            }
+
+            var late = false;
+            using (var timer = new Taldevia.PCL.Core.Client.Buffered.Timer(() => late = true, 200))
+            {
+                timer.Cancel();
+                await Task.Delay(400);
+                Assert.False(late);
             }
         }
     }

@@ -33,6 +33,7 @@ namespace Taldevia.Tests
             Assert.StartsWith($"{version.Major}.{version.Minor}.", info["os_version"]);
             Assert.Equal("false", info["pc_touchenabled"]);
             Assert.Equal("unknown", info["os_screenresolution"]);
+            Assert.Equal("unknown", OSSpecificHelper.MapPCCategory(null));
         }
 
         [Fact]

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Reflection;
 using System.Threading.Tasks;
 using System.Xml.Linq;
@@ -99,6 +100,34 @@ namespace Taldevia.Tests
             await Assert.ThrowsAsync<QueueNotFoundException>(() => api.PostMessagesAsync(Host.Project, "no_such_queue", new[] { message }));
             Assert.Contains("106", message.LastFailedResponse ?? "");
             await Assert.ThrowsAsync<AccessDeniedException>(() => new TaldeviaRestApi(Host.Server.BaseUrl, "wrong-token").BindAsync());
+        }
+
+        [Fact]
+        public async Task ABaseUrlWithAPathKeepsTheEndpoint()
+        {
+            var baseUrl = new Uri($"http://127.0.0.1:{Host.FreePort()}/mq/");
+            using (var listener = new HttpListener())
+            {
+                listener.Prefixes.Add(baseUrl.ToString());
+                listener.Start();
+                var bind = new TaldeviaRestApi(baseUrl, "local-token").BindAsync();
+                var context = await listener.GetContextAsync();
+                context.Response.Close();
+                await bind;
+                Assert.Equal("/mq/service/bind", context.Request.RawUrl);
+            }
+        }
+
+        [Fact]
+        public async Task ABatchTheServerRefusedIsPostedAfterResume()
+        {
+            await Host.StartAsync();
+            await Tracker.PostDataAsync(new System.Collections.Generic.Dictionary<string, string> { { "pages", "3" } }, "late_queue");
+            await Tracker.FlushAsync();
+            await new TaldeviaRestApi(Host.Server.BaseUrl, "local-token").CreateQueueAsync(Host.Project, "late_queue");
+            await Tracker.ResumeAsync();
+            await Tracker.FlushAsync();
+            Assert.Contains("\"pages\":\"3\"", Assert.Single(Host.Server.GetMessages(Host.Project, "late_queue")).Text);
         }
 
         [Fact]

@@ -23,7 +23,7 @@ namespace Taldevia
         /// mode makes the character classes byte-range based, so "My App" matches and " My App"
         /// does not.
         /// </summary>
-        private static readonly Regex RegexAppName = new Regex("^[^\\x00-\\x20\\x80-\\x9f]+([^\\x00-\\x1f\\x80-\\x9f]+[^\\x00-\\x20\\x80-\\x9f])*$", RegexOptions.ECMAScript | RegexOptions.IgnoreCase);
+        private static readonly Regex RegexAppName = new Regex("^[^\\x00-\\x20\\x80-\\x9f]([^\\x00-\\x1f\\x80-\\x9f]*[^\\x00-\\x20\\x80-\\x9f])?$", RegexOptions.ECMAScript | RegexOptions.IgnoreCase);
 
         /// <summary>
         /// Only the literal "unknown" or exactly 64 lowercase hex characters pass. There is no
@@ -35,11 +35,11 @@ namespace Taldevia
         /// Same shape as RegexAppName, but the whole body is optional, so an empty string matches
         /// here.
         /// </summary>
-        private static readonly Regex RegexCampaignName = new Regex("^([^\\x00-\\x20\\x80-\\x9f]+([^\\x00-\\x1f\\x80-\\x9f]+[^\\x00-\\x20\\x80-\\x9f])*)?$", RegexOptions.ECMAScript | RegexOptions.IgnoreCase);
+        private static readonly Regex RegexCampaignName = new Regex("^([^\\x00-\\x20\\x80-\\x9f]([^\\x00-\\x1f\\x80-\\x9f]*[^\\x00-\\x20\\x80-\\x9f])?)?$", RegexOptions.ECMAScript | RegexOptions.IgnoreCase);
 
-        private static readonly Regex RegexCampaignProductName = new Regex("^([^\\x00-\\x20\\x80-\\x9f]+([^\\x00-\\x1f\\x80-\\x9f]+[^\\x00-\\x20\\x80-\\x9f])*)?$", RegexOptions.ECMAScript | RegexOptions.IgnoreCase);
+        private static readonly Regex RegexCampaignProductName = new Regex("^([^\\x00-\\x20\\x80-\\x9f]([^\\x00-\\x1f\\x80-\\x9f]*[^\\x00-\\x20\\x80-\\x9f])?)?$", RegexOptions.ECMAScript | RegexOptions.IgnoreCase);
 
-        private static readonly Regex RegexCampaignVariant = new Regex("^([^\\x00-\\x20\\x80-\\x9f]+([^\\x00-\\x1f\\x80-\\x9f]+[^\\x00-\\x20\\x80-\\x9f])*)?$", RegexOptions.ECMAScript | RegexOptions.IgnoreCase);
+        private static readonly Regex RegexCampaignVariant = new Regex("^([^\\x00-\\x20\\x80-\\x9f]([^\\x00-\\x1f\\x80-\\x9f]*[^\\x00-\\x20\\x80-\\x9f])?)?$", RegexOptions.ECMAScript | RegexOptions.IgnoreCase);
 
         private static readonly Regex RegexCodeName = new Regex("^[a-z]+$", RegexOptions.ECMAScript);
 
@@ -84,7 +84,7 @@ namespace Taldevia
 
         private static readonly Regex RegexOrgName = new Regex("^[a-z]+$", RegexOptions.ECMAScript);
 
-        private static readonly Regex RegexPaperSize = new Regex("^[^\\x00-\\x20\\x80-\\x9f]+([^\\x00-\\x1f\\x80-\\x9f]+[^\\x00-\\x20\\x80-\\x9f])*$", RegexOptions.ECMAScript | RegexOptions.IgnoreCase);
+        private static readonly Regex RegexPaperSize = new Regex("^[^\\x00-\\x20\\x80-\\x9f]([^\\x00-\\x1f\\x80-\\x9f]*[^\\x00-\\x20\\x80-\\x9f])?$", RegexOptions.ECMAScript | RegexOptions.IgnoreCase);
 
         private static readonly Regex RegexReportName = new Regex("^[a-z]+(_[a-z]+)?$", RegexOptions.ECMAScript);
 

@@ -146,9 +146,9 @@ namespace Taldevia
 
 						string biid = deviceInfo.Biid;
 
-						// A device whose BIID fails RegexBiid is skipped, and the rest of the list
-						// is still processed.
-						if(!RegexBiid.IsMatch(biid))
+						// A device whose BIID is missing or fails RegexBiid is skipped, and the rest
+						// of the list is still processed.
+						if(biid == null || !RegexBiid.IsMatch(biid))
 						{
 							Log.Warn("skipping discovered device with invalid BIID: {0}", SafeEnquote(biid));
 							continue;

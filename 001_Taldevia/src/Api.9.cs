@@ -343,6 +343,7 @@ namespace Taldevia
                     {
                         valid &= ReportValidationErr("null or invalid taskHandle arg", "ImageAcquireCompletedAsync");
                     }
+                    valid &= ValidateRequiredArg(taskResult, nameof(taskResult), RegexTaskResult, "ImageAcquireCompletedAsync");
                     // itemType and mimeType must be declared members of their enums; an integer
                     // cast to either type that matches no member fails here.
                     if (!Enum.IsDefined(typeof(ImageItemType), itemType))

@@ -11,6 +11,10 @@ namespace Taldevia.PCL
         {
             using (Log.DebugMethod(category ?? string.Empty, nameof(MapPCCategory)))
             {
+                // A platform that reports no category gets "unknown", like the other values it
+                // cannot read.
+                if (category == null) return @"unknown";
+
                 // Map input value of "Desktop (Socket supports 4th and 5th desktop processors only)" to "desktop" per MapPCCategory tests
                 if (category.Contains(@"Desktop", System.StringComparison.CurrentCultureIgnoreCase)) return @"desktop";
 

@@ -36,7 +36,7 @@ namespace IXVEVO.Taldevia
         /// control range 0x80-0x9f is excluded as well as ASCII controls.
         /// </summary>
         private static readonly Regex RegexAppName = new Regex(
-            @"^[^\x00-\x20\x80-\x9f]+([^\x00-\x1f\x80-\x9f]+[^\x00-\x20\x80-\x9f])*$",
+            @"^[^\x00-\x20\x80-\x9f]([^\x00-\x1f\x80-\x9f]*[^\x00-\x20\x80-\x9f])?$",
             RegexOptions.IgnoreCase | RegexOptions.CultureInvariant);
 
         /// <summary>
@@ -52,7 +52,7 @@ namespace IXVEVO.Taldevia
         /// match.
         /// </summary>
         private static readonly Regex RegexCampaignName = new Regex(
-            @"^([^\x00-\x20\x80-\x9f]+([^\x00-\x1f\x80-\x9f]+[^\x00-\x20\x80-\x9f])*)?$",
+            @"^([^\x00-\x20\x80-\x9f]([^\x00-\x1f\x80-\x9f]*[^\x00-\x20\x80-\x9f])?)?$",
             RegexOptions.IgnoreCase | RegexOptions.CultureInvariant);
 
         /// <summary>
@@ -60,7 +60,7 @@ namespace IXVEVO.Taldevia
         /// start or end with a space.
         /// </summary>
         private static readonly Regex RegexCampaignProductName = new Regex(
-            @"^([^\x00-\x20\x80-\x9f]+([^\x00-\x1f\x80-\x9f]+[^\x00-\x20\x80-\x9f])*)?$",
+            @"^([^\x00-\x20\x80-\x9f]([^\x00-\x1f\x80-\x9f]*[^\x00-\x20\x80-\x9f])?)?$",
             RegexOptions.IgnoreCase | RegexOptions.CultureInvariant);
 
         /// <summary>
@@ -68,7 +68,7 @@ namespace IXVEVO.Taldevia
         /// start or end with a space.
         /// </summary>
         private static readonly Regex RegexCampaignVariant = new Regex(
-            @"^([^\x00-\x20\x80-\x9f]+([^\x00-\x1f\x80-\x9f]+[^\x00-\x20\x80-\x9f])*)?$",
+            @"^([^\x00-\x20\x80-\x9f]([^\x00-\x1f\x80-\x9f]*[^\x00-\x20\x80-\x9f])?)?$",
             RegexOptions.IgnoreCase | RegexOptions.CultureInvariant);
 
         /// <summary>
@@ -151,7 +151,7 @@ namespace IXVEVO.Taldevia
         /// space.
         /// </summary>
         private static readonly Regex RegexPaperSize = new Regex(
-            @"^[^\x00-\x20\x80-\x9f]+([^\x00-\x1f\x80-\x9f]+[^\x00-\x20\x80-\x9f])*$",
+            @"^[^\x00-\x20\x80-\x9f]([^\x00-\x1f\x80-\x9f]*[^\x00-\x20\x80-\x9f])?$",
             RegexOptions.IgnoreCase | RegexOptions.CultureInvariant);
 
         /// <summary>

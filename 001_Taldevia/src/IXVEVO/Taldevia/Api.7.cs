@@ -321,11 +321,10 @@ namespace IXVEVO.Taldevia {
             var @event= task.Completed(taskResult, details) ;
 
             await AutoTracker.Instance.PostEventAsync(@event);
+            // Cleared only after the completion is posted, as in the device completions, so a
+            // rejected file-send completion can be retried with the same handle.
+            taskHandle.InitiatedEventingTask= null ;
           }
-          // Unlike the device completions, this clears the handle even when validation fails. A
-          // rejected file-send completion therefore cannot be retried with the same handle. If
-          // posting throws, the handle still keeps its task.
-          taskHandle.InitiatedEventingTask= null ;
           
         } catch (Exception e) {
           // Failures are reported and swallowed, so the caller never sees an exception from

@@ -181,11 +181,10 @@ namespace IXVEVO.Taldevia
 						var taskDetails = new ScanAcquireTaskDetails(ToInternal(shortcutType), ToInternal(shortcutVarianceType), ToInternal(itemType), ToInternal(resolutionType), ToInternal(colorModeType), ToInternal(pageSizeType), ToInternal(sourceType), ToInternal(mimeType), features, pages);
 						var completeEvent = ((ScanAcquireTask)taskHandle.InitiatedEventingTask).Completed(taskResult, taskDetails);
 						await AutoTracker.Instance.PostEventAsync(completeEvent);
+						// Cleared only after the completion is posted, so a call refused by
+						// validation can be retried with corrected arguments.
+						taskHandle.InitiatedEventingTask = null;
 					}
-					// The handle is cleared even when validation fails, so a scan task can be
-					// completed at most once per handle; a retry with corrected arguments is
-					// rejected as an invalid handle.
-					taskHandle.InitiatedEventingTask = null;
 				}
 				catch (Exception exception)
 				{

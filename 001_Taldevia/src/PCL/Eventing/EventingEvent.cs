@@ -151,8 +151,8 @@ namespace Taldevia.PCL.Eventing
             eventingEvent.Dictionary.Add(SubsessionSequenceKey, subsession.SequenceNumber.ToString(CultureInfo.InvariantCulture));
 
             sessionTime = Math.Truncate(sessionTime);
-            // Formatted with the current culture, unlike the sequence number just above.
-            eventingEvent.Dictionary.Add(SessionTimeKey, sessionTime.ToString());
+            // Formatted with the invariant culture, like the sequence number just above.
+            eventingEvent.Dictionary.Add(SessionTimeKey, sessionTime.ToString(CultureInfo.InvariantCulture));
 
             // Every stamp moves the subsession forward, even if the returned event is never
             // logged.

@@ -14,11 +14,10 @@ namespace Taldevia.PCL.Eventing
         private const System.Text.RegularExpressions.RegexOptions RegexOpts = RegexOptions.ECMAScript;
 
         /// <summary>
-        /// ECMAScript mode limits [a-z] and [0-9] to ASCII. The unescaped '.' in the version
-        /// matches any character, and a hyphenated form name like the one in the error message does
-        /// not match [a-z]+.
+        /// ECMAScript mode limits [a-z] and [0-9] to ASCII. The version needs its dot, and a
+        /// hyphenated form name like the one in the error message does not match [a-z]+.
         /// </summary>
-        private static readonly Regex RgxValidMoniker = new Regex("^x-[a-z]+_[a-z]+_form_[a-z]+(_[a-z]+)?/[0-9]+.[0-9]+$", System.Text.RegularExpressions.RegexOptions.ECMAScript);
+        private static readonly Regex RgxValidMoniker = new Regex("^x-[a-z]+_[a-z]+_form_[a-z]+(_[a-z]+)?/[0-9]+\\.[0-9]+$", System.Text.RegularExpressions.RegexOptions.ECMAScript);
 
         /// <summary>
         /// The schema name and version number can be combined in this class since they only define 
@@ -105,9 +104,9 @@ namespace Taldevia.PCL.Eventing
 
         /// <summary>
         /// Unlike GenericForm's pattern, this one has no ECMAScript option, so \d-style Unicode
-        /// rules do not apply but [a-z] is still literal; the '.' again matches any character.
+        /// rules do not apply but [a-z] is still literal; the version again needs its dot.
         /// </summary>
-        private static readonly Regex RgxValidMoniker = new Regex("^x-[a-z]+_[a-z]+_report_[a-z]+(_[a-z]+)?/[0-9]+.[0-9]+$");
+        private static readonly Regex RgxValidMoniker = new Regex("^x-[a-z]+_[a-z]+_report_[a-z]+(_[a-z]+)?/[0-9]+\\.[0-9]+$");
 
         /// <summary>
         /// Gets/sets the report's ObjectLabel.

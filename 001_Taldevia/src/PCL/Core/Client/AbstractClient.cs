@@ -736,11 +736,12 @@ namespace Taldevia.PCL.Core.Client
                 // RestApi is not a data member, so it is absent from the serialized state. It is
                 // rebuilt from the restored options and re-subscribed to StatusChanged, the same
                 // way the constructor does it. Without this a restored client would have no REST
-                // connection and would never route status events to its topics.
-                RestApi = TaldeviaRestApiFrom (_options);
-                RestApi.StatusChanged += OnStatusChanged;
+                // connection and would never route status events to its topics. Missing options
+                // are refused first, since the REST layer is built from them.
                 if (_options == null)
                     throw new InvalidOperationException ("Invalid object state after deserialization");
+                RestApi = TaldeviaRestApiFrom (_options);
+                RestApi.StatusChanged += OnStatusChanged;
                 }
             }
 

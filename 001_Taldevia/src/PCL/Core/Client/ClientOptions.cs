@@ -32,7 +32,7 @@ namespace Taldevia.PCL.Core.Client
         /// <summary>
         /// Default Cloud server.
         /// </summary>
-        public static readonly Uri ServerUriDefault = new Uri("http://mq.dataservices.example", UriKind.Absolute);
+        public static readonly Uri ServerUriDefault = new Uri("https://mq.dataservices.example", UriKind.Absolute);
 
         /// <summary>
         /// Shared logger; each constructor and serialization callback wraps its body in a

@@ -71,7 +71,8 @@ namespace Taldevia.PCL.Core.Logging
 
         /// <summary>
         /// Blocks on async PCLStorage calls with .Result. Candidates are tried in order, and the
-        /// first file found sets LegacyMode. The value is null when none exists.
+        /// first file found sets LegacyMode. The value is null when none exists, or when the
+        /// config folder itself does not.
         /// </summary>
         private static readonly Lazy<IFile> ConfigFileLazy = new Lazy<IFile>(() =>
         {
@@ -95,7 +96,7 @@ namespace Taldevia.PCL.Core.Logging
             {
                 try
                 {
-                    file = configFolder.GetFileAsync(candidate.Item1).Result;
+                    file = configFolder?.GetFileAsync(candidate.Item1).Result;
                     if (file != null)
                     {
                         LegacyMode = candidate.Item2;
@@ -121,7 +122,7 @@ namespace Taldevia.PCL.Core.Logging
             }
             if (file == null)
             {
-                Write(SeverityLevel.Error, "Logger: No log configuration file found in '" + configFolder.Path + "'");
+                Write(SeverityLevel.Error, "Logger: No log configuration file found in '" + configFolder?.Path + "'");
                 if (Debugger.IsAttached)
                     Debugger.Break();
             }
@@ -342,7 +343,7 @@ namespace Taldevia.PCL.Core.Logging
             }
 
             // Do not log when logging is disabled or when the message severity does not exceed the log verbosity
-            if (!IsEnabled || (BufferedLogEntries.Count == 0 && severity != SeverityLevel.None && severity > Verbosity))
+            if (!IsEnabled || (severity != SeverityLevel.None && severity > Verbosity))
             {
                 return;
             }

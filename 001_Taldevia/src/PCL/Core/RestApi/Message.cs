@@ -294,7 +294,11 @@ namespace Taldevia.PCL.Core.RestApi
             using (Log.DebugMethod("context=" + context, "OnDeserialized"))
             {
                 // Keep new state seen but not seen again on next deserialization.
-                _nextTemporaryId = Math.Max(_nextTemporaryId, this.TemporaryId + 1);
+                // Raised by compare-and-swap, so a constructor's increment on another thread is
+                // never rolled back.
+                int seen;
+                while ((seen = _nextTemporaryId) < this.TemporaryId + 1 &&
+                       Interlocked.CompareExchange(ref _nextTemporaryId, this.TemporaryId + 1, seen) != seen) { }
 
                 // Validate external state; very basic validation.
                 if (this.Content == null ||

@@ -285,13 +285,20 @@ namespace Taldevia.PCL.Core.RestApi
                             Log.Debug("Retrying: sender={0}, args={1}", sender, args);
                         };
 
-                    // Attached just before the request and removed right after the awaited call,
-                    // so this logging is active only while this request runs.
+                    // Attached just before the request and removed once the awaited call ends,
+                    // failed or not, so this logging is active only while this request runs.
                     this.RetryPolicy.Retrying += retryingEventHandler;
-                    var httpResponse = await
-                        this.RetryPolicy.ExecuteAsync(() => _httpClient.PostAsync(endpoint, createProjectRequest, cancellationToken: cancellationToken),
-                            cancellationToken);
-                    this.RetryPolicy.Retrying -= retryingEventHandler;
+                    IHttpResponse httpResponse;
+                    try
+                    {
+                        httpResponse = await
+                            this.RetryPolicy.ExecuteAsync(() => _httpClient.PostAsync(endpoint, createProjectRequest, cancellationToken: cancellationToken),
+                                cancellationToken);
+                    }
+                    finally
+                    {
+                        this.RetryPolicy.Retrying -= retryingEventHandler;
+                    }
 
                     json = httpResponse.ResponseData;
                 }
@@ -366,9 +373,9 @@ namespace Taldevia.PCL.Core.RestApi
                     if (string.IsNullOrWhiteSpace(projectId))
                         throw new ProjectNotFoundException(projectId, Resources.ProjectIdEmptyOrWhiteSpace);
 
-                    // EscapeUriString escapes characters such as spaces in the id before the id is
-                    // placed into the path.
-                    var endpoint = new Uri("/projects/" + Uri.EscapeUriString(projectId) + "/queues",
+                    // EscapeDataString escapes characters such as spaces, '/', '?' and '#' in the
+                    // id before the id is placed into the path.
+                    var endpoint = new Uri("/projects/" + Uri.EscapeDataString(projectId) + "/queues",
                         UriKind.Relative);
                     // The body is the serialized CreateQueueRequest carrying only the queue name.
                     var createProjectRequest =
@@ -444,7 +451,7 @@ namespace Taldevia.PCL.Core.RestApi
                     if (string.IsNullOrWhiteSpace(projectId))
                         throw new ProjectNotFoundException(projectId, Resources.ProjectIdEmptyOrWhiteSpace);
 
-                    var endpoint = new Uri("/projects/" + Uri.EscapeUriString(projectId), UriKind.Relative);
+                    var endpoint = new Uri("/projects/" + Uri.EscapeDataString(projectId), UriKind.Relative);
 
                     await RetryPolicy.ExecuteAsync(() => _httpClient.DeleteAsync(endpoint, cancellationToken: cancellationToken), cancellationToken);
                 }
@@ -510,8 +517,8 @@ namespace Taldevia.PCL.Core.RestApi
                     if (string.IsNullOrWhiteSpace(queueName))
                         throw new QueueNotFoundException(projectId, queueName, Resources.QueueNameEmptyOrWhiteSpace);
 
-                    var endpoint = new Uri("/projects/" + Uri.EscapeUriString(projectId) + "/queues/"
-                        + Uri.EscapeUriString(queueName), UriKind.Relative);
+                    var endpoint = new Uri("/projects/" + Uri.EscapeDataString(projectId) + "/queues/"
+                        + Uri.EscapeDataString(queueName), UriKind.Relative);
 
                     await RetryPolicy.ExecuteAsync(() => _httpClient.DeleteAsync(endpoint, cancellationToken: cancellationToken), cancellationToken);
                 }
@@ -524,8 +531,11 @@ namespace Taldevia.PCL.Core.RestApi
                         case ServerError.AccessDenied:
                             throw new AccessDeniedException(Resources.AuthTokenInvalidOrNoAccess, ex);
 
-                        // Only QueueNameNotFound becomes false; an unknown project id falls to the
-                        // default branch and is rethrown as the original ServerErrorException.
+                        case ServerError.ProjectIdNotFound:
+                            throw new ProjectNotFoundException(projectId,
+                                string.Format(Resources.NoProjectWithIdArg1Found, projectId), ex);
+
+                        // Only QueueNameNotFound becomes false.
                         case ServerError.QueueNameNotFound:
                             return false;
 
@@ -588,9 +598,9 @@ namespace Taldevia.PCL.Core.RestApi
 
                     // Each path part is escaped separately; for example, project p1, queue q1 and
                     // message m1 give /projects/p1/queues/q1/messages/m1.
-                    var endpoint = new Uri("/projects/" + Uri.EscapeUriString(projectId) + "/queues/" +
-                                           Uri.EscapeUriString(queueName) + "/messages/" +
-                                           Uri.EscapeUriString(messageId), UriKind.Relative);
+                    var endpoint = new Uri("/projects/" + Uri.EscapeDataString(projectId) + "/queues/" +
+                                           Uri.EscapeDataString(queueName) + "/messages/" +
+                                           Uri.EscapeDataString(messageId), UriKind.Relative);
                     var httpResponse = await
                         RetryPolicy.ExecuteAsync(() => _httpClient.GetAsync(endpoint, cancellationToken: cancellationToken),
                             cancellationToken);
@@ -716,8 +726,8 @@ namespace Taldevia.PCL.Core.RestApi
                     if (string.IsNullOrWhiteSpace(queueName))
                         return null;
 
-                    var endpoint = new Uri("/projects/" + Uri.EscapeUriString(projectId) + "/queues/" +
-                                           Uri.EscapeUriString(queueName), UriKind.Relative);
+                    var endpoint = new Uri("/projects/" + Uri.EscapeDataString(projectId) + "/queues/" +
+                                           Uri.EscapeDataString(queueName), UriKind.Relative);
                     var httpResponse = await
                         RetryPolicy.ExecuteAsync(() => _httpClient.GetAsync(endpoint, cancellationToken: cancellationToken),
                             cancellationToken);
@@ -782,7 +792,7 @@ namespace Taldevia.PCL.Core.RestApi
                     if (string.IsNullOrWhiteSpace(projectId))
                         throw new ProjectNotFoundException(projectId, Resources.ProjectIdIsEmptyOrWhiteSpace);
 
-                    var endpoint = new Uri("/projects/" + Uri.EscapeUriString(projectId) + "/queues",
+                    var endpoint = new Uri("/projects/" + Uri.EscapeDataString(projectId) + "/queues",
                         UriKind.Relative);
                     var httpResponse = await
                         RetryPolicy.ExecuteAsync(() => _httpClient.GetAsync(endpoint, cancellationToken: cancellationToken),
@@ -912,9 +922,10 @@ namespace Taldevia.PCL.Core.RestApi
                 // When the caller's token can't be canceled, for example the default token, a
                 // source with a 10000 ms timeout supplies one, so the token used below is signaled
                 // after 10 seconds.
+                CancellationTokenSource cts = null;
                 if (!cancellationToken.CanBeCanceled)
                 {
-                    var cts = new CancellationTokenSource(10000);
+                    cts = new CancellationTokenSource(10000);
                     cancellationToken = cts.Token;
                 }
 
@@ -939,8 +950,8 @@ namespace Taldevia.PCL.Core.RestApi
                 // followed by a space, then every message's content appended with no separator. It
                 // is logged just before sending.
                 var dbg = "->";
-                var endpoint = new Uri("/projects/" + Uri.EscapeUriString(projectId) + "/queues/" +
-                                       Uri.EscapeUriString(queueName)+"/messages", UriKind.Relative);
+                var endpoint = new Uri("/projects/" + Uri.EscapeDataString(projectId) + "/queues/" +
+                                       Uri.EscapeDataString(queueName)+"/messages", UriKind.Relative);
                 dbg += endpoint.ToString();
                 if (headers != null)
                     dbg = headers.Aggregate(dbg, (current, h) => current + "{" + h.Key + "," + h.Value + "} ");
@@ -1089,6 +1100,7 @@ namespace Taldevia.PCL.Core.RestApi
                         }
                         RaiseStatusChangedEvent(messages);
                     }
+                    cts?.Dispose();
                 }
                 // Returned only after the Sent statuses were applied and reported.
                 return response;

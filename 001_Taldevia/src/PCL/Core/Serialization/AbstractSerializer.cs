@@ -86,8 +86,8 @@ namespace Taldevia.PCL.Core.Serialization
                 // overload that reads this option, the others always fail on a duplicate.
                 _collisionOption = KeyCollisionOption.FailIfExists;
                 // Set through the property before the state is Initialized: with a false backing
-                // field and true passed in, the setter calls RefreshSessionId, which sees the
-                // default state (Initialized) and starts the session early.
+                // field and true passed in, the setter forces a refresh, which starts the session
+                // early.
                 this.ManageSessionId = manageSessionId;
                 // Reset to Initialized after the setter ran, so the first Serialize call starts
                 // the session again and raises Started.
@@ -377,13 +377,12 @@ namespace Taldevia.PCL.Core.Serialization
                 _manageSessionId = value;
                 if (value)
                 {
-                    this.RefreshSessionId();
+                    this.RefreshSessionId(SessionStateRefreshActions.ForceRefresh);
                 }
                 else
                 {
-                    // Turning management off deletes the session ID kvp; turning it back on
-                    // restores it only when the refresh finds the session expired or the caller
-                    // forces it.
+                    // Turning management off deletes the session ID kvp; turning it back on forces
+                    // a refresh, which restores it with a new ID.
                     this.RemoveCommonKvp(SessionIdKey);
                 }
             }
@@ -431,16 +430,16 @@ namespace Taldevia.PCL.Core.Serialization
         {
             string elementDelimiter = String.Empty;
             var dictionaryStr = new StringBuilder();
-            // The doubled braces are not format placeholders here, so they are appended literally
-            // as "{{" and "}}".
-            dictionaryStr.Append("{{Dictionary<string, object>: [");
+            // Append takes no format, so the braces are single here; only AppendFormat doubles
+            // them.
+            dictionaryStr.Append("{Dictionary<string, object>: [");
             foreach (string key in _commonKvps.Keys)
             {
                 dictionaryStr.AppendFormat(
                     "{0}{{\"{1}\", \"{2}\"}}", elementDelimiter, key, _commonKvps[key]);
                 elementDelimiter = ", ";
             }
-            dictionaryStr.Append("]}}");
+            dictionaryStr.Append("]}");
 
             return String.Format(
                         "{{AbstractSerializer: CollisionOption={0}, LastAccess={1:HH:mm:ss ffff}, ManageSessionId={2}, " +

@@ -159,9 +159,9 @@ namespace Taldevia.PCL.Core.Utils
                 LocalRoot.Add(new XElement(key) { Value = value });
             }
             // The flag stays true after later calls that change nothing, until the settings are
-            // saved.
+            // saved; the result tells only whether this call changed the value.
             Modified |= currentValue != value;
-            return Modified;
+            return currentValue != value;
         }
 
         /// <summary>Saves the local settings file to persistent storage.</summary>

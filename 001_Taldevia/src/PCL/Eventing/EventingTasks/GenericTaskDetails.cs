@@ -9,11 +9,10 @@ namespace Taldevia.PCL.Eventing.EventingTasks
         /// <summary>
         /// The moniker must be lowercase letters in four underscore-separated groups, with an
         /// optional fifth, then a slash and a two-part numeric version. For example,
-        /// "x-cscr_gotham_task_myname/18.1" matches. The "." before the second number is unescaped,
-        /// so any character matches there.
+        /// "x-cscr_gotham_task_myname/18.1" matches, and "18-1" does not.
         /// </summary>
         private static readonly Regex RgxValidMoniker = new Regex(
-            "^x-[a-z]+_[a-z]+_task_[a-z]+(_[a-z]+)?/[0-9]+.[0-9]+$",
+            "^x-[a-z]+_[a-z]+_task_[a-z]+(_[a-z]+)?/[0-9]+\\.[0-9]+$",
             RegexOpts);
 
         /// <summary>

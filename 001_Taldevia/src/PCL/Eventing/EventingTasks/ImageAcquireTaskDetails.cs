@@ -41,9 +41,9 @@ namespace Taldevia.PCL.Eventing.EventingTasks
         public ImageAcquireTaskDetails(ItemType itemType, float megapixels, Source source, MimeType mimeType, int numPages) : base()
         {
             Dictionary.Add("image_acquire_itemtype", itemType.ToSchemaString());
-            // This uses the current culture, so the decimal separator can vary. For example, 2.45
-            // becomes "2.5" or "2,5" depending on locale.
-            Dictionary.Add("image_acquire_megapixels", megapixels.ToString("0.0"));
+            // Invariant culture keeps the decimal separator a dot in every locale; 2.45 becomes
+            // "2.5".
+            Dictionary.Add("image_acquire_megapixels", megapixels.ToString("0.0", CultureInfo.InvariantCulture));
             Dictionary.Add("image_acquire_mimetype", mimeType.ToSchemaString());
             // Invariant culture keeps the page count free of locale digit grouping.
             Dictionary.Add("image_acquire_pages", numPages.ToString(CultureInfo.InvariantCulture));

@@ -66,9 +66,9 @@ namespace Taldevia.PCL.Core.Client.Buffered
         {
             using (Log.DebugMethod($"{nameof(disposing)}={timeoutMsec},{disposing}"))
             {
-                // The consumer receives the same timeout and is stopped before the base disposal
-                // runs.
-                _messageConsumer.Dispose(timeoutMsec);
+                // The consumer receives the same timeout, 0 as its unlimited wait, and is stopped
+                // before the base disposal runs.
+                _messageConsumer.Dispose(timeoutMsec == 0 ? Timeout.Infinite : timeoutMsec);
                 base.Dispose(timeoutMsec, disposing);
             }
         }
@@ -84,10 +84,10 @@ namespace Taldevia.PCL.Core.Client.Buffered
         {
             Log.Debug($"Setting signal ==| FLUSH REQUESTED |==");
             // Asks the consumer to flush, then blocks this thread on the flush-complete event for
-            // up to timeoutMsec; the result is false when that wait times out.
+            // up to timeoutMsec, 0 without limit; the result is false when that wait times out.
             _messageConsumer.EventFlushRequested.Set();
             Log.Debug("Waiting up to {0:hh\\:mm\\:ss\\.ffff} ({1:#,0} msec) for FLUSHED signal...", TimeSpan.FromMilliseconds(timeoutMsec), timeoutMsec);
-            var result = _messageConsumer.EventFlushComplete.WaitOne(timeoutMsec);
+            var result = _messageConsumer.EventFlushComplete.WaitOne(timeoutMsec == 0 ? Timeout.Infinite : timeoutMsec);
             // Task.Delay(0) returns a completed task, so the method keeps running on the current
             // thread; the blocking wait above has already happened synchronously.
             await Task.Delay(0);

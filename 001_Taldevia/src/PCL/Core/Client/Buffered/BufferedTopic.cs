@@ -278,6 +278,7 @@ namespace Taldevia.PCL.Core.Client.Buffered
                         failedMessages.Add(message);
                     }
                     _messageQueue.Clear();
+                    QueuedBytes = 0;
                 }
 
                 // Raise event for failed/discarded messages if any.

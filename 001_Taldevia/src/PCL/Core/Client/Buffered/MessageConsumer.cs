@@ -233,10 +233,12 @@ namespace Taldevia.PCL.Core.Client.Buffered
 
                     // try a batch
                     var messages = topic.Dequeue(Options.BatchCount).ToList();
+                    var posted = false;
                     try
                     {
                         await _taldeviaRestApi.PostMessagesAsync(topic.ProjectId, topic.QueueName, messages,
                                                       topic.Headers, topic.MessageFormat).ConfigureAwait(false);
+                        posted = true;
                     }
                     catch (AccessDeniedException e)
                     {
@@ -248,7 +250,8 @@ namespace Taldevia.PCL.Core.Client.Buffered
                         }
 
                         // Every non-timeout failure pauses the consumer; posting stays stopped
-                        // until something sets Paused to false again.
+                        // until something sets Paused to false again, and the batch then goes out
+                        // again.
                         Paused = true;
                         return false;
                     }
@@ -330,6 +333,12 @@ namespace Taldevia.PCL.Core.Client.Buffered
                         Paused = true;
                         return false;
                     }
+                    finally
+                    {
+                        // The messages of a request that failed are marked failed; they go back
+                        // into the topic to be posted again on a later pass or after a resume.
+                        if (!posted) topic.Enqueue(messages.Where(message => message.Status == Message.StatusType.Failed).ToList());
+                    }
 
                     // --------------------------------------------------------------------------
                     // BEYOND THIS POINT, WE HAVE SUCCESSFULLY WRITTEN MESSAGE(S) TO REST SERVICE
@@ -356,6 +365,9 @@ namespace Taldevia.PCL.Core.Client.Buffered
             lock (_lock)
             {
                 StopBatchTimeTimer();
+                // Dispose may have stopped the timer and set the exit signal since the consumer
+                // last checked it; no new timer is started then.
+                if (EventThreadExit.WaitOne(0)) return;
                 Log.Debug($"Starting Max-Message-Age timer for {DateTime.UtcNow.AddMilliseconds(delayMsec):HH:mm:ss.ffff}; {TimeSpan.FromMilliseconds(delayMsec).ToString(@"hh\:mm\:ss\.ffff")} ({delayMsec:#,0} msec) from now");
                 // The period is truncated to int milliseconds.
                 _batchTimeTimer = new Timer(OnBatchTimeTimerElapsed, (int)delayMsec);

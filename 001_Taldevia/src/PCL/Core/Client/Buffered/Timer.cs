@@ -1,7 +1,7 @@
 /*
  * Runs the given action on a task once timeout milliseconds have passed since the timer was
  * constructed, unless it is cancelled first. Cancel cancels the token source of that wait and then
- * waits on the task with its token. Dispose releases the source once and sets it
+ * waits until the task has ended, cancelled or run. Dispose releases the source once and sets it
  * to null, so repeated calls do nothing.
  */
 namespace Taldevia.PCL.Core.Client.Buffered
@@ -39,7 +39,7 @@ namespace Taldevia.PCL.Core.Client.Buffered
         public void Cancel()
         {
             _cts.Cancel();
-            _task.Wait(_cts.Token);
+            Task.WhenAny(_task).Wait();
         }
 
         /// <summary>

@@ -101,8 +101,8 @@ namespace Taldevia.PCL.Core.RestApi.Communication
                             data += header + Environment.NewLine;
                         }
 
-                        // A body that fails to parse gives an empty or partial list, so only the
-                        // fields read before the failure are written.
+                        // A body that fails to parse gives a partial list, so only the fields read
+                        // before the failure are written; with none read, the raw body is.
                         if (bodyList != null)
                         {
                             foreach (var item in bodyList)
@@ -144,7 +144,8 @@ namespace Taldevia.PCL.Core.RestApi.Communication
         /// <summary>
         /// Expects an outer object whose "messages" array holds items with a string "body". Each
         /// body is trimmed by RemoveNonJsonItems and then flattened into the shared list. Any
-        /// exception stops the parsing, and the list built so far is still returned.
+        /// exception stops the parsing, and the list built so far is still returned; null when it
+        /// is empty.
         /// </summary>
         private static List<string> GetBodyList(string requestBodyJson)
         {
@@ -172,7 +173,7 @@ namespace Taldevia.PCL.Core.RestApi.Communication
                 Log.Error(ex);
                 if (Debugger.IsAttached) Debugger.Break();
             }
-            return list;
+            return list.Count > 0 ? list : null;
         }
 
 
@@ -180,7 +181,7 @@ namespace Taldevia.PCL.Core.RestApi.Communication
         /// <summary>
         /// Takes each "{name=value}" group as two lines. For "{Accept=json}{Id=7}", splitting on
         /// '{' gives "", "Accept=json}" and "Id=7}". The first piece has no '}' and is skipped, and
-        /// the others add "Accept", "json", "Id" and "7".
+        /// the others add "Accept", "json", "Id" and "7". Null when no group is found.
         /// </summary>
         private static List<string> BreakHeaderIntoStrings(string header)
         {
@@ -203,7 +204,7 @@ namespace Taldevia.PCL.Core.RestApi.Communication
                 }
  
             }
-            return list;
+            return list.Count > 0 ? list : null;
         }
 
 

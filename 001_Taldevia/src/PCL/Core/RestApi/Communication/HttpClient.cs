@@ -169,7 +169,7 @@ namespace Taldevia.PCL.Core.RestApi.Communication
         /// <returns>Returns formatted string</returns>
         public override string ToString()
         {
-            return $"{{HttpClient: BaseUrl={BaseUrl}, AuthToken={AuthToken}, UserAgent={UserAgent}, RetryPolicy={RetryPolicy}}}";
+            return $"{{HttpClient: BaseUrl={BaseUrl}, AuthToken=***, UserAgent={UserAgent}, RetryPolicy={RetryPolicy}}}";
         }
 
 
@@ -352,7 +352,7 @@ namespace Taldevia.PCL.Core.RestApi.Communication
 
                 // Update endpoint with BaseURL+Endpoint, if endpoint needs to be updated
                 if (!string.IsNullOrEmpty(BaseUrl.AbsolutePath) && BaseUrl.AbsolutePath != "/")
-                    endpoint = new Uri(BaseUrl.AbsolutePath, UriKind.Relative);
+                    endpoint = new Uri(BaseUrl.AbsolutePath.TrimEnd('/') + endpoint.OriginalString, UriKind.Relative);
 
                     Uri fullEndpoint = new Uri(BaseUrl, endpoint);
 
