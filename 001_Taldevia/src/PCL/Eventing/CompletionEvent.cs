@@ -1,6 +1,7 @@
 namespace Taldevia.PCL.Eventing
 {
     using System;
+    using System.Globalization;
     using Core.Logging;
 
     class CompletionEvent : EventingEvent
@@ -18,7 +19,7 @@ namespace Taldevia.PCL.Eventing
 
             if (!Dictionary.ContainsKey(KeyAppEventDetails)) Dictionary.Add(KeyAppEventDetails, new Core.Serialization.TaldeviaDictionary());
 
-            var taskDuration = Math.Truncate((CreationTime - initialTime).TotalMilliseconds).ToString();
+            var taskDuration = Math.Truncate((CreationTime - initialTime).TotalMilliseconds).ToString(CultureInfo.InvariantCulture);
 
             Dictionary.GetDictionary(KeyAppEventDetails)
                 .Add(KeyTaskResult, taskResult);
