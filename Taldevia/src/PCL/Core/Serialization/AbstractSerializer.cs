@@ -29,7 +29,7 @@ namespace Taldevia.PCL.Core.Serialization
         private const double DefaultSessionIdTimeout = 1800000;
 
         /// <summary>
-        /// Name of the TALDEVIADictionary key containing the session ID.
+        /// Name of the TaldeviaDictionary key containing the session ID.
         /// </summary>
         private const string SessionIdKey = "app_session_uuid";
 

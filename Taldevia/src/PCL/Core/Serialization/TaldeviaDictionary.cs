@@ -11,7 +11,7 @@ namespace Taldevia.PCL.Core.Serialization
 {
     /// <summary>
     /// Class for storing a nested collection of key-value pairs used by AbstractSerializer.
-    /// A value can be a string, a list of strings, or another TALDEVIADictionary.
+    /// A value can be a string, a list of strings, or another TaldeviaDictionary.
     /// null values are supported.
     /// </summary>
     internal sealed class TaldeviaDictionary : IEnumerable
@@ -19,7 +19,7 @@ namespace Taldevia.PCL.Core.Serialization
         #region Public & Internal Methods and Constructors
 
         /// <summary>
-        /// Initializes a new instance of the TALDEVIADictionary class.
+        /// Initializes a new instance of the TaldeviaDictionary class.
         /// </summary>
         public TaldeviaDictionary()
         {
@@ -27,7 +27,7 @@ namespace Taldevia.PCL.Core.Serialization
         }
 
         /// <summary>
-        /// Initializes a new instance of the TALDEVIADictionary class that is a copy of the
+        /// Initializes a new instance of the TaldeviaDictionary class that is a copy of the
         /// specified dictionary.
         /// </summary>
         /// <param name="dictionary"> The dictionary that is copied and added to this instance. </param>
@@ -44,7 +44,7 @@ namespace Taldevia.PCL.Core.Serialization
         }
 
         /// <summary>
-        /// Initializes a new instance of the TALDEVIADictionary class with the specified key and a null value.
+        /// Initializes a new instance of the TaldeviaDictionary class with the specified key and a null value.
         /// </summary>
         /// <param name="key"> Dictionary key of the first item in a new dictionary. </param>
         /// <exception cref="ArgumentNullException" accessor="get"> key is null. </exception>
@@ -58,7 +58,7 @@ namespace Taldevia.PCL.Core.Serialization
         }
 
         /// <summary>
-        /// Initializes a new instance of the TALDEVIADictionary class with the specified key and string value.
+        /// Initializes a new instance of the TaldeviaDictionary class with the specified key and string value.
         /// </summary>
         /// <param name="key"> Dictionary key of the first item in a new dictionary. </param>
         /// <param name="value"> Dictionary value of the first item in a new dictionary. </param>
@@ -74,7 +74,7 @@ namespace Taldevia.PCL.Core.Serialization
         }
 
         /// <summary>
-        /// Initializes a new instance of the TALDEVIADictionary class with the specified key and string list value.
+        /// Initializes a new instance of the TaldeviaDictionary class with the specified key and string list value.
         /// </summary>
         /// <param name="key"> Dictionary key of the first item in a new dictionary. </param>
         /// <param name="list"> Dictionary value of the first item in a new dictionary. </param>
@@ -90,7 +90,7 @@ namespace Taldevia.PCL.Core.Serialization
         }
 
         /// <summary>
-        /// Initializes a new instance of the TALDEVIADictionary class with the specified key and dictionary value.
+        /// Initializes a new instance of the TaldeviaDictionary class with the specified key and dictionary value.
         /// </summary>
         /// <param name="key"> Dictionary key of the first item in a new dictionary. </param>
         /// <param name="taldeviaDictionary"> Dictionary value of the first item in a new dictionary. </param>
@@ -106,7 +106,7 @@ namespace Taldevia.PCL.Core.Serialization
         }
 
         /// <summary>
-        /// Initializes a new instance of the TALDEVIADictionary class that is a deep copy of the
+        /// Initializes a new instance of the TaldeviaDictionary class that is a deep copy of the
         /// specified TALDEVIA dictionary
         /// </summary>
         /// <param name="taldeviaDictionary"> The dictionary that is copied and added to this instance. </param>
@@ -156,7 +156,7 @@ namespace Taldevia.PCL.Core.Serialization
         #region Public & Protected Properties and Events
 
         /// <summary>
-        /// Gets the underlying dictionary of this TALDEVIADictionary.
+        /// Gets the underlying dictionary of this TaldeviaDictionary.
         /// </summary>
         internal IDictionary<string, object> Dictionary { get; }
 
@@ -167,7 +167,7 @@ namespace Taldevia.PCL.Core.Serialization
         public object this[string key] => this.Dictionary[key];
 
         /// <summary>
-        /// Gets the number of key-value pairs in this TALDEVIADictionary.
+        /// Gets the number of key-value pairs in this TaldeviaDictionary.
         /// </summary>
         public int Count => this.Dictionary.Count;
 
@@ -181,11 +181,11 @@ namespace Taldevia.PCL.Core.Serialization
         public IEnumerator GetEnumerator() => this.Dictionary.GetEnumerator();
 
         /// <summary>
-        /// Adds a null value on the specified key in this TALDEVIADictionary.
+        /// Adds a null value on the specified key in this TaldeviaDictionary.
         /// </summary>
         /// <param name="key"> Dictionary key to add. </param>
         /// <exception cref="ArgumentNullException" accessor="get"> key is null. </exception>
-        /// <exception cref="ArgumentException"> This TALDEVIADictionary already contains the specified key. </exception>
+        /// <exception cref="ArgumentException"> This TaldeviaDictionary already contains the specified key. </exception>
         public void Add(string key)
         {
             ThrowIf.ParamNull(key, "key");
@@ -195,12 +195,12 @@ namespace Taldevia.PCL.Core.Serialization
         }
 
         /// <summary>
-        /// Adds a string as a value on the specified key in this TALDEVIADictionary.
+        /// Adds a string as a value on the specified key in this TaldeviaDictionary.
         /// </summary>
         /// <param name="key"> Dictionary key to add. </param>
         /// <param name="value"> Dictionary value of the item to add. </param>
         /// <exception cref="ArgumentNullException" accessor="get"> key is null. -or- value is null. </exception>
-        /// <exception cref="ArgumentException"> This TALDEVIADictionary already contains the specified key. </exception>
+        /// <exception cref="ArgumentException"> This TaldeviaDictionary already contains the specified key. </exception>
         public void Add(string key, string value)
         {
             ThrowIf.ParamNull(key, "key");
@@ -210,12 +210,12 @@ namespace Taldevia.PCL.Core.Serialization
         }
 
         /// <summary>
-        /// Adds a list of strings as a value on the specified key in this TALDEVIADictionary.
+        /// Adds a list of strings as a value on the specified key in this TaldeviaDictionary.
         /// </summary>
         /// <param name="key"> Dictionary key to add. </param>
         /// <param name="list"> Dictionary value of the item to add. </param>
         /// <exception cref="ArgumentNullException" accessor="get"> key is null. -or- list is null. </exception>
-        /// <exception cref="ArgumentException"> This TALDEVIADictionary already contains the specified key. </exception>
+        /// <exception cref="ArgumentException"> This TaldeviaDictionary already contains the specified key. </exception>
         public void Add(string key, List<string> list)
         {
             ThrowIf.ParamNull(key, "key");
@@ -225,12 +225,12 @@ namespace Taldevia.PCL.Core.Serialization
         }
 
         /// <summary>
-        /// Adds a TALDEVIADictionary as a value on the specified key in this TALDEVIADictionary.
+        /// Adds a TaldeviaDictionary as a value on the specified key in this TaldeviaDictionary.
         /// </summary>
         /// <param name="key"> Dictionary key to add. </param>
         /// <param name="taldeviaDictionary"> Dictionary value of the item to add. </param>
         /// <exception cref="ArgumentNullException" accessor="get"> key is null. -or- taldeviaDictionary is null. </exception>
-        /// <exception cref="ArgumentException"> This TALDEVIADictionary already contains the specified key. </exception>
+        /// <exception cref="ArgumentException"> This TaldeviaDictionary already contains the specified key. </exception>
         public void Add(string key, TaldeviaDictionary taldeviaDictionary)
         {
             ThrowIf.ParamNull(key, "key");
@@ -240,11 +240,11 @@ namespace Taldevia.PCL.Core.Serialization
         }
 
         /// <summary>
-        /// Adds an existing dictionary as new keys and values on this TALDEVIADictionary.
+        /// Adds an existing dictionary as new keys and values on this TaldeviaDictionary.
         /// </summary>
         /// <param name="dictionary"> Dictionary to add. </param>
         /// <exception cref="ArgumentNullException" accessor="get"> dictionary is null. </exception>
-        /// <exception cref="ArgumentException" accessor="get"> This TALDEVIADictionary already contains one or more of the key names being added. </exception>
+        /// <exception cref="ArgumentException" accessor="get"> This TaldeviaDictionary already contains one or more of the key names being added. </exception>
         public void Add(IDictionary<string, string> dictionary)
         {
             ThrowIf.ParamNull(dictionary, "dictionary");
@@ -273,7 +273,7 @@ namespace Taldevia.PCL.Core.Serialization
         }
 
         /// <summary>
-        /// Gets the value associated with the specified key as a nested TALDEVIADictionary,
+        /// Gets the value associated with the specified key as a nested TaldeviaDictionary,
         /// or null if the value is not a TaldeviaDictionary.
         /// </summary>
         /// <param name="key"> Dictionary key to locate. </param>
@@ -314,12 +314,12 @@ namespace Taldevia.PCL.Core.Serialization
         }
 
         /// <summary>
-        /// Removes all keys and values from this TALDEVIADictionary.
+        /// Removes all keys and values from this TaldeviaDictionary.
         ///  </summary>
         public void Clear() => this.Dictionary.Clear();
 
         /// <summary>
-        /// Determines whether this TALDEVIADictionary contains an element with the specified
+        /// Determines whether this TaldeviaDictionary contains an element with the specified
         /// key.
         /// </summary>
         /// <param name="key"> Dictionary key to locate. </param>
@@ -336,7 +336,7 @@ namespace Taldevia.PCL.Core.Serialization
         /// </summary>
         /// <param name="key"> Dictionary key to locate. </param>
         /// <exception cref="ArgumentNullException" accessor="get"> key is null. </exception>
-        /// <exception cref="InvalidOperationException"> This TALDEVIADictionary contains the specified key but its value is not a TALDEVIA dictionary. </exception>
+        /// <exception cref="InvalidOperationException"> This TaldeviaDictionary contains the specified key but its value is not a TALDEVIA dictionary. </exception>
         public TaldeviaDictionary GetDictionary(string key)
         {
             ThrowIf.ParamNull(key, "key");
@@ -357,7 +357,7 @@ namespace Taldevia.PCL.Core.Serialization
         /// </summary>
         /// <param name="key"> Dictionary key to locate. </param>
         /// <exception cref="ArgumentNullException" accessor="get"> key is null. </exception>
-        /// <exception cref="InvalidOperationException"> This TALDEVIADictionary contains the specified key but its value is not a string. </exception>
+        /// <exception cref="InvalidOperationException"> This TaldeviaDictionary contains the specified key but its value is not a string. </exception>
         public string GetString(string key)
         {
             ThrowIf.ParamNull(key, "key");
@@ -377,7 +377,7 @@ namespace Taldevia.PCL.Core.Serialization
         /// </summary>
         /// <param name="key"> Dictionary key to locate. </param>
         /// <exception cref="ArgumentNullException" accessor="get"> key is null. </exception>
-        /// <exception cref="InvalidOperationException"> This TALDEVIADictionary contains the specified key but its value is not a string list. </exception>
+        /// <exception cref="InvalidOperationException"> This TaldeviaDictionary contains the specified key but its value is not a string list. </exception>
         public List<string> GetStringList(string key)
         {
             ThrowIf.ParamNull(key, "key");
@@ -393,11 +393,11 @@ namespace Taldevia.PCL.Core.Serialization
 
         /// <summary>
         /// Checks if the value assoicated with the specified key and a nested
-        /// TALDEVIADictionary or null.
+        /// TaldeviaDictionary or null.
         /// </summary>
         /// <param name="key"> Dictionary key to locate. </param>
         /// <returns> True if the value associated with the specified key is null or a nested
-        /// TALDEVIADictionary, otherwise false. </returns>
+        /// TaldeviaDictionary, otherwise false. </returns>
         /// <exception cref="ArgumentNullException" accessor="get"> key is null. </exception>
         public bool IsDictionary(string key)
         {
@@ -452,7 +452,7 @@ namespace Taldevia.PCL.Core.Serialization
         }
 
         /// <summary>
-        /// Removes the value with the specified key from this TALDEVIADictionary.
+        /// Removes the value with the specified key from this TaldeviaDictionary.
         /// </summary>
         /// <param name="key"> Dictionary key to locate. </param>
         public bool Remove(string key) => this.Dictionary.Remove(key);
@@ -476,7 +476,7 @@ namespace Taldevia.PCL.Core.Serialization
         }
 
         /// <summary>
-        /// Specifies the type of a key-value pair in a TALDEVIADictionary.
+        /// Specifies the type of a key-value pair in a TaldeviaDictionary.
         /// </summary>
         public enum ValueType
         {
@@ -496,7 +496,7 @@ namespace Taldevia.PCL.Core.Serialization
             StringList,
 
             /// <summary>
-            /// A TALDEVIADictionary value.
+            /// A TaldeviaDictionary value.
             /// </summary>
             Dictionary,
 

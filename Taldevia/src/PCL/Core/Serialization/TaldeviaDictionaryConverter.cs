@@ -19,7 +19,7 @@ namespace Taldevia.PCL.Core.Serialization
         }
 
         /// <summary>
-        /// Reading a TALDEVIADictionary from JSON is not supported.
+        /// Reading a TaldeviaDictionary from JSON is not supported.
         /// </summary>
         public override object ReadJson(JsonReader reader, Type objectType, object existingValue, Newtonsoft.Json.JsonSerializer serializer)
         {
