@@ -65,18 +65,18 @@ namespace BrareVel.UWP
 
                     var propertiesFromCallerDevice = new Dictionary<PrinterInfo, string>();
 
-                    var willBeAMatchingDevice = await _devicesEnum.PnpObjectCreateFromIdAsync(
+                    var container = await _devicesEnum.PnpObjectCreateFromIdAsync(
                         Windows.Devices.Enumeration.Pnp.PnpObjectType.DeviceContainer,
                         d.Properties[DeviceInfoVocabulary.ContainerId].ToString(),
                         new[] { DeviceInfoVocabulary.ModelName, DeviceInfoVocabulary.Connected, DeviceInfoVocabulary.AppPackageFamilyName }).ConfigureAwait(false);
 
                     // Model name and connected state are read by indexer, so their absence throws
                     // and drops the whole printer.
-                    propertiesFromCallerDevice[PrinterInfo.ModelName] = GetGenericModelName(willBeAMatchingDevice.Properties[DeviceInfoVocabulary.ModelName].ToString());
-                    propertiesFromCallerDevice[PrinterInfo.Connected] = willBeAMatchingDevice.Properties[DeviceInfoVocabulary.Connected].ToString();
+                    propertiesFromCallerDevice[PrinterInfo.ModelName] = GetGenericModelName(container.Properties[DeviceInfoVocabulary.ModelName].ToString());
+                    propertiesFromCallerDevice[PrinterInfo.Connected] = container.Properties[DeviceInfoVocabulary.Connected].ToString();
 
                     // "System.Devices.AppPackageFamilyName" always return an array -- string[]
-                    willBeAMatchingDevice.Properties.TryGetValue(DeviceInfoVocabulary.AppPackageFamilyName, out object packageFamilyNames);
+                    container.Properties.TryGetValue(DeviceInfoVocabulary.AppPackageFamilyName, out object packageFamilyNames);
                     // The property is documented as a string array, so any other runtime type
                     // yields null rather than throwing.
                     var packageFamilyName = packageFamilyNames as string[];
@@ -96,20 +96,20 @@ namespace BrareVel.UWP
                     //  The display driver is always 1 level "up" the tree from the display driver so we need to call PnpObjectCreateFromId using the parent ID
                     //  of the object we found using PnpObjectFindAll.
 
-                    var displayDriver = await _devicesEnum.PnpObjectCreateFromIdAsync(
+                    var parentDevice = await _devicesEnum.PnpObjectCreateFromIdAsync(
                         Windows.Devices.Enumeration.Pnp.PnpObjectType.Device,
                         rootDevice.Properties[DeviceInfoVocabulary.ParentInstanceId].ToString(),
                         new[] { DeviceInfoVocabulary.Enumerator, DeviceInfoVocabulary.DriverVersion, DeviceInfoVocabulary.DriverCoinstaller }).ConfigureAwait(false);
 
                     // These three values are optional; a missing key stores null rather than
                     // skipping the printer.
-                    displayDriver.Properties.TryGetValue(DeviceInfoVocabulary.Enumerator, out object enumerator);
+                    parentDevice.Properties.TryGetValue(DeviceInfoVocabulary.Enumerator, out object enumerator);
                     propertiesFromCallerDevice[PrinterInfo.Enumerator] = enumerator?.ToString();
 
-                    displayDriver.Properties.TryGetValue(DeviceInfoVocabulary.DriverVersion, out object driverVersion); //the coinstaller version
+                    parentDevice.Properties.TryGetValue(DeviceInfoVocabulary.DriverVersion, out object driverVersion); //the coinstaller version
                     propertiesFromCallerDevice[PrinterInfo.DriverVersion] = driverVersion?.ToString();
 
-                    displayDriver.Properties.TryGetValue(DeviceInfoVocabulary.DriverCoinstaller, out object driverCoinstaller);
+                    parentDevice.Properties.TryGetValue(DeviceInfoVocabulary.DriverCoinstaller, out object driverCoinstaller);
                     var coInstallers = driverCoinstaller as string[];
                     // Only the first coinstaller entry is kept, as with the package family names.
                     propertiesFromCallerDevice[PrinterInfo.CoInstaller] = coInstallers?.FirstOrDefault();
@@ -199,10 +199,9 @@ namespace BrareVel.UWP
 
             // Only the last property of each node is compared, which assumes the class guid is the
             // last one returned.
-            var hasBattery = rootContainers.Where(d => d.Properties != null && d.Properties.Any())
+            return rootContainers.Where(d => d.Properties != null && d.Properties.Any())
                 .Select(rootDevice => rootDevice.Properties.Last())
                 .Any(lastProperty => lastProperty.Value != null && lastProperty.Value.ToString().Equals(DeviceInfoVocabulary.BatteryClass));
-            return hasBattery;
         }
     }
 }

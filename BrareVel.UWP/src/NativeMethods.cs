@@ -22,7 +22,7 @@ namespace BrareVel.UWP
         /// Values are matched against wProcessorArchitecture, so they must keep their exact numbers
         /// and the ushort base type.
         /// </summary>
-        public enum ProcessorArchitecture2 : ushort
+        public enum ProcessorArchitecture : ushort
         {
             /// <summary>
             /// x86

@@ -275,8 +275,7 @@ namespace BrareVel.UWP
                 ulong minor = (version & 0x0000FFFF00000000UL) >> 32;
                 ulong build = (version & 0x00000000FFFF0000UL) >> 16;
                 ulong revision = version & 0x000000000000FFFFUL;
-                string formatted = string.Format("{0}.{1}.{2}.{3}", major, minor, build, revision);
-                return formatted;
+                return string.Format("{0}.{1}.{2}.{3}", major, minor, build, revision);
             }
             catch (Exception ex)
             {
@@ -310,39 +309,39 @@ namespace BrareVel.UWP
 
             // Raw values with no enum member come out as "other-" plus their number. This keeps
             // the cast below from yielding a nameless value.
-            if (!Enum.IsDefined(typeof(NativeMethods.ProcessorArchitecture2), systemInfo.wProcessorArchitecture))
+            if (!Enum.IsDefined(typeof(NativeMethods.ProcessorArchitecture), systemInfo.wProcessorArchitecture))
             {
                 return string.Format("other-{0}", systemInfo.wProcessorArchitecture);
             }
 
-            var architecture = (NativeMethods.ProcessorArchitecture2)systemInfo.wProcessorArchitecture;
+            var architecture = (NativeMethods.ProcessorArchitecture)systemInfo.wProcessorArchitecture;
             switch (architecture)
             {
-                case NativeMethods.ProcessorArchitecture2.Arm:
+                case NativeMethods.ProcessorArchitecture.Arm:
                     return "ARM";
-                case NativeMethods.ProcessorArchitecture2.Ia32OnWin64:
+                case NativeMethods.ProcessorArchitecture.Ia32OnWin64:
                     // Ia32OnWin64 is reported as "ia64". The architecture check above treats it as
                     // 64bit.
                     return "ia64";
-                case NativeMethods.ProcessorArchitecture2.Unknown:
+                case NativeMethods.ProcessorArchitecture.Unknown:
                     return "unknown";
-                case NativeMethods.ProcessorArchitecture2.X64:
+                case NativeMethods.ProcessorArchitecture.X64:
                     return "x64";
-                case NativeMethods.ProcessorArchitecture2.X86:
+                case NativeMethods.ProcessorArchitecture.X86:
                     return "x86";
-                case NativeMethods.ProcessorArchitecture2.Mips:
-                case NativeMethods.ProcessorArchitecture2.Alpha:
-                case NativeMethods.ProcessorArchitecture2.Ppc:
-                case NativeMethods.ProcessorArchitecture2.Shx:
-                case NativeMethods.ProcessorArchitecture2.Ia64:
-                case NativeMethods.ProcessorArchitecture2.Alpha64:
-                case NativeMethods.ProcessorArchitecture2.Msil:
-                case NativeMethods.ProcessorArchitecture2.Neutral:
+                case NativeMethods.ProcessorArchitecture.Mips:
+                case NativeMethods.ProcessorArchitecture.Alpha:
+                case NativeMethods.ProcessorArchitecture.Ppc:
+                case NativeMethods.ProcessorArchitecture.Shx:
+                case NativeMethods.ProcessorArchitecture.Ia64:
+                case NativeMethods.ProcessorArchitecture.Alpha64:
+                case NativeMethods.ProcessorArchitecture.Msil:
+                case NativeMethods.ProcessorArchitecture.Neutral:
                     return string.Format("other-{0}", architecture.ToString().ToLowerInvariant());
             }
             // This is only reached when the enum gains a member that the switch does not list. The
             // method still returns an "other-" name.
-            Log.Warn("CODING ERROR! Unhandled enumerand: ProcessorArchitecture2.{0}", architecture);
+            Log.Warn("CODING ERROR! Unhandled enumerand: ProcessorArchitecture.{0}", architecture);
             return string.Format("other-{0}", architecture.ToString().ToLowerInvariant());
         }
 
@@ -424,7 +423,7 @@ namespace BrareVel.UWP
                     biid = Biid.ToBiid(ExtractUuidFrom(biid));
                     portMonitor = "wsd";
                 }
-                var info = new Dictionary<string, string>
+                return new Dictionary<string, string>
                 {
                     [KeySchema] = SysPrinterQueueSchema,
                     [KeySpqModelName] = UnknownIfMissingNullEmptyOrWhiteSpace(printer, PrinterInfo.ModelName),
@@ -436,7 +435,6 @@ namespace BrareVel.UWP
                     [KeySpqPortMon] = portMonitor,
                     [KeySpqDefaultPrinter] = "unknown"
                 };
-                return info;
             }
         }
 

@@ -10,8 +10,7 @@ namespace IXVEVO.Taldevia
         {
 #pragma warning disable CS0618, CA2000
             // Every call returns an Api wrapping the same shared OsSpecific instance.
-            var instance = global::Taldevia.PCL.Common.Singleton<OsSpecific>.GetInstance();
-            return new Api(instance);
+            return new Api(Singleton<OsSpecific>.GetInstance());
 #pragma warning restore CS0618, CA2000
         }
     }
