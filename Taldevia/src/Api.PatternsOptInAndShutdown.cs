@@ -23,99 +23,99 @@ namespace Taldevia
         /// mode makes the character classes byte-range based, so "My App" matches and " My App"
         /// does not.
         /// </summary>
-        private static readonly Regex RegexAppName = new Regex("^[^\\x00-\\x20\\x80-\\x9f]([^\\x00-\\x1f\\x80-\\x9f]*[^\\x00-\\x20\\x80-\\x9f])?$", RegexOptions.ECMAScript | RegexOptions.IgnoreCase);
+        private static readonly Regex RegexAppName = new Regex("^[^\\x00-\\x20\\x80-\\x9f]([^\\x00-\\x1f\\x80-\\x9f]*[^\\x00-\\x20\\x80-\\x9f])?$", RegexOptsIgnoreCase);
 
         /// <summary>
         /// Only the literal "unknown" or exactly 64 lowercase hex characters pass. There is no
         /// IgnoreCase, so uppercase hex is refused.
         /// </summary>
-        private static readonly Regex RegexBiid = new Regex("^(unknown|[a-f0-9]{64})$", RegexOptions.ECMAScript);
+        private static readonly Regex RegexBiid = new Regex("^(unknown|[a-f0-9]{64})$", RegexOpts);
 
         /// <summary>
         /// Same shape as RegexAppName, but the whole body is optional, so an empty string matches
         /// here.
         /// </summary>
-        private static readonly Regex RegexCampaignName = new Regex("^([^\\x00-\\x20\\x80-\\x9f]([^\\x00-\\x1f\\x80-\\x9f]*[^\\x00-\\x20\\x80-\\x9f])?)?$", RegexOptions.ECMAScript | RegexOptions.IgnoreCase);
+        private static readonly Regex RegexCampaignName = new Regex("^([^\\x00-\\x20\\x80-\\x9f]([^\\x00-\\x1f\\x80-\\x9f]*[^\\x00-\\x20\\x80-\\x9f])?)?$", RegexOptsIgnoreCase);
 
-        private static readonly Regex RegexCampaignProductName = new Regex("^([^\\x00-\\x20\\x80-\\x9f]([^\\x00-\\x1f\\x80-\\x9f]*[^\\x00-\\x20\\x80-\\x9f])?)?$", RegexOptions.ECMAScript | RegexOptions.IgnoreCase);
+        private static readonly Regex RegexCampaignProductName = new Regex("^([^\\x00-\\x20\\x80-\\x9f]([^\\x00-\\x1f\\x80-\\x9f]*[^\\x00-\\x20\\x80-\\x9f])?)?$", RegexOptsIgnoreCase);
 
-        private static readonly Regex RegexCampaignVariant = new Regex("^([^\\x00-\\x20\\x80-\\x9f]([^\\x00-\\x1f\\x80-\\x9f]*[^\\x00-\\x20\\x80-\\x9f])?)?$", RegexOptions.ECMAScript | RegexOptions.IgnoreCase);
+        private static readonly Regex RegexCampaignVariant = new Regex("^([^\\x00-\\x20\\x80-\\x9f]([^\\x00-\\x1f\\x80-\\x9f]*[^\\x00-\\x20\\x80-\\x9f])?)?$", RegexOptsIgnoreCase);
 
-        private static readonly Regex RegexCodeName = new Regex("^[a-z]+$", RegexOptions.ECMAScript);
+        private static readonly Regex RegexCodeName = new Regex("^[a-z]+$", RegexOpts);
 
         /// <summary>
         /// Must start and end with a letter or digit; hyphens and word characters may appear only
         /// inside. For example "btn-ok_1" matches and "-ok" does not.
         /// </summary>
-        private static readonly Regex RegexControlName = new Regex("^[a-z0-9]([-\\w]*[a-z0-9])?$", RegexOptions.ECMAScript | RegexOptions.IgnoreCase);
+        private static readonly Regex RegexControlName = new Regex("^[a-z0-9]([-\\w]*[a-z0-9])?$", RegexOptsIgnoreCase);
 
         /// <summary>
         /// Between 1 and 128 characters with no C0 or C1 control characters. Spaces are allowed
         /// anywhere, including at the ends.
         /// </summary>
-        private static readonly Regex RegexGlobalContext = new Regex("^[^\\x00-\\x1f\\x80-\\x9f]{1,128}$", RegexOptions.ECMAScript | RegexOptions.IgnoreCase);
+        private static readonly Regex RegexGlobalContext = new Regex("^[^\\x00-\\x1f\\x80-\\x9f]{1,128}$", RegexOptsIgnoreCase);
 
         /// <summary>
         /// Optional as a whole, so an empty flow matches. When present, it has no hyphens and must
         /// not begin or end with an underscore.
         /// </summary>
-        private static readonly Regex RegexFlow = new Regex("^([a-z0-9](\\w*[a-z0-9])?)?$", RegexOptions.ECMAScript | RegexOptions.IgnoreCase);
+        private static readonly Regex RegexFlow = new Regex("^([a-z0-9](\\w*[a-z0-9])?)?$", RegexOptsIgnoreCase);
 
-        private static readonly Regex RegexFormName = new Regex("^[a-z]+(_[a-z]+)?$", RegexOptions.ECMAScript);
+        private static readonly Regex RegexFormName = new Regex("^[a-z]+(_[a-z]+)?$", RegexOpts);
 
         /// <summary>
         /// Refuses control characters, DEL and the characters Windows forbids in file names, so a
         /// path with '/' or '\' never matches. The same pattern also checks download names.
         /// </summary>
-        private static readonly Regex RegexInstallerName = new Regex("^[^\\x00-\\x1f\"*/:<>?\\\\|\\x7f-\\x9f]+$", RegexOptions.ECMAScript | RegexOptions.IgnoreCase);
+        private static readonly Regex RegexInstallerName = new Regex("^[^\\x00-\\x1f\"*/:<>?\\\\|\\x7f-\\x9f]+$", RegexOptsIgnoreCase);
 
-        private static readonly Regex RegexInstallerVersion = new Regex("^[0-9]+\\.[0-9]+\\.[0-9]+(\\.[0-9]+)?$", RegexOptions.ECMAScript);
+        private static readonly Regex RegexInstallerVersion = new Regex("^[0-9]+\\.[0-9]+\\.[0-9]+(\\.[0-9]+)?$", RegexOpts);
 
         /// <summary>
         /// Backslash-separated segments with optional leading and trailing backslashes. Forward
         /// slashes and drive colons are refused, so only relative Windows-style subpaths match.
         /// </summary>
-        private static readonly Regex RegexLocalSettingsSubpath = new Regex("^(\\\\?[^\\x00-\\x1f\"*/:<>?\\\\|\\x7f-\\x9f]+(\\\\[^\\x00-\\x1f\"*/:<>?\\\\|\\x7f-\\x9f]+)*\\\\?)$", RegexOptions.ECMAScript);
+        private static readonly Regex RegexLocalSettingsSubpath = new Regex("^(\\\\?[^\\x00-\\x1f\"*/:<>?\\\\|\\x7f-\\x9f]+(\\\\[^\\x00-\\x1f\"*/:<>?\\\\|\\x7f-\\x9f]+)*\\\\?)$", RegexOpts);
 
         /// <summary>
         /// Groups joined by single underscores; "a_b_c" passes, "a__b" and "_a" do not.
         /// </summary>
-        private static readonly Regex RegexMode = new Regex("^([a-z0-9]+)((_[a-z0-9]+)?)*$", RegexOptions.ECMAScript | RegexOptions.IgnoreCase);
+        private static readonly Regex RegexMode = new Regex("^([a-z0-9]+)((_[a-z0-9]+)?)*$", RegexOptsIgnoreCase);
 
-        private static readonly Regex RegexOrgName = new Regex("^[a-z]+$", RegexOptions.ECMAScript);
+        private static readonly Regex RegexOrgName = new Regex("^[a-z]+$", RegexOpts);
 
-        private static readonly Regex RegexPaperSize = new Regex("^[^\\x00-\\x20\\x80-\\x9f]([^\\x00-\\x1f\\x80-\\x9f]*[^\\x00-\\x20\\x80-\\x9f])?$", RegexOptions.ECMAScript | RegexOptions.IgnoreCase);
+        private static readonly Regex RegexPaperSize = new Regex("^[^\\x00-\\x20\\x80-\\x9f]([^\\x00-\\x1f\\x80-\\x9f]*[^\\x00-\\x20\\x80-\\x9f])?$", RegexOptsIgnoreCase);
 
-        private static readonly Regex RegexReportName = new Regex("^[a-z]+(_[a-z]+)?$", RegexOptions.ECMAScript);
+        private static readonly Regex RegexReportName = new Regex("^[a-z]+(_[a-z]+)?$", RegexOpts);
 
-        private static readonly Regex RegexScreenName = new Regex("^[a-z0-9](\\w*[a-z0-9])?$", RegexOptions.ECMAScript | RegexOptions.IgnoreCase);
+        private static readonly Regex RegexScreenName = new Regex("^[a-z0-9](\\w*[a-z0-9])?$", RegexOptsIgnoreCase);
 
         /// <summary>
         /// Slash-separated segments, each starting with a letter or digit. The whole is optional,
         /// so an empty path matches, while a leading or trailing '/' does not.
         /// </summary>
-        private static readonly Regex RegexScreenPath = new Regex("^([a-z0-9]\\w*(/[a-z0-9]\\w*)*)?$", RegexOptions.ECMAScript | RegexOptions.IgnoreCase);
+        private static readonly Regex RegexScreenPath = new Regex("^([a-z0-9]\\w*(/[a-z0-9]\\w*)*)?$", RegexOptsIgnoreCase);
 
         /// <summary>
         /// Accepted results are "success", "unknown", "error", "error_&lt;digits&gt;" or
         /// "error_&lt;identifier&gt;". For example "error_404" and "error_Timeout" pass, "error_"
         /// and "Success" do not.
         /// </summary>
-        private static readonly Regex RegexTaskResult = new Regex("^(success|unknown|error(_(\\d+|[a-zA-Z][a-zA-Z0-9]*))?)$", RegexOptions.ECMAScript);
+        private static readonly Regex RegexTaskResult = new Regex("^(success|unknown|error(_(\\d+|[a-zA-Z][a-zA-Z0-9]*))?)$", RegexOpts);
 
         /// <summary>
         /// The query string is refused because '?' is excluded after the host, so URLs carrying
         /// parameters never match.
         /// </summary>
-        private static readonly Regex RegexUrlNoQuery = new Regex("^(file|https?)://[^/]+(/[^\\s?]*)?$", RegexOptions.ECMAScript | RegexOptions.IgnoreCase);
+        private static readonly Regex RegexUrlNoQuery = new Regex("^(file|https?)://[^/]+(/[^\\s?]*)?$", RegexOptsIgnoreCase);
 
         /// <summary>
         /// Unlike RegexUrlNoQuery, ftp is allowed and the scheme is optional, so "://host/x"
         /// matches; file URLs do not.
         /// </summary>
-        private static readonly Regex RegexFileDownloadUrl = new Regex("^(ftp|https|http)?://[^/]+(/[^\\s?]*)?$", RegexOptions.ECMAScript | RegexOptions.IgnoreCase);
+        private static readonly Regex RegexFileDownloadUrl = new Regex("^(ftp|https|http)?://[^/]+(/[^\\s?]*)?$", RegexOptsIgnoreCase);
 
-        private static readonly Regex RegexVersion1Dot = new Regex("^\\d+\\.\\d+$", RegexOptions.ECMAScript | RegexOptions.IgnoreCase);
+        private static readonly Regex RegexVersion1Dot = new Regex("^\\d+\\.\\d+$", RegexOptsIgnoreCase);
 
         // -----------------------------------------------------------------------------------------------------
 
@@ -130,7 +130,7 @@ namespace Taldevia
                     if (timeoutMsec < 0)
                     {
                         ReportValidationErr(string.Format("invalid timeoutMsec arg: {0}", timeoutMsec));
-                        timeoutMsec = 10000;
+                        timeoutMsec = PCL.Common.Constants.DefaultApiTimeout;
                     }
                     await AutoTracker.Instance.FlushAsync(timeoutMsec, CancellationToken.None);
                 }
@@ -187,7 +187,7 @@ namespace Taldevia
                     if (timeoutMsec < 0)
                     {
                         ReportValidationErr(string.Format("invalid timeoutMsec arg: {0}", timeoutMsec));
-                        timeoutMsec = 10000;
+                        timeoutMsec = PCL.Common.Constants.DefaultApiTimeout;
                     }
                     await AutoTracker.Instance.ShutdownAsync(timeoutMsec, CancellationToken.None);
                 }

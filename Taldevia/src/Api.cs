@@ -78,8 +78,8 @@ namespace Taldevia
             string filename,
             int lineNum)
         {
-            string str = string.Format("{0} in {1}: {2}. {3}({4})", errorType, funcName, detail, filename, lineNum);
-            Log.Error("{0}: {1}", OsSpecificGlobal.Instance.GetExecutableName(), str);
+            string message = string.Format("{0} in {1}: {2}. {3}({4})", errorType, funcName, detail, filename, lineNum);
+            Log.Error("{0}: {1}", OsSpecificGlobal.Instance.GetExecutableName(), message);
             if (Debugger.IsAttached) Debugger.Break();
             // Returning false lets validators end an expression with "|| ReportError(...)", so a
             // failed check both logs and yields false in one step.
