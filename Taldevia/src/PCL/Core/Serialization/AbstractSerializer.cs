@@ -262,15 +262,15 @@ namespace Taldevia.PCL.Core.Serialization
 
                 // Copied into an object-valued dictionary because MergeDictionaries takes
                 // IDictionary<string, object>.
-                var keyValuePairs_ = new Dictionary<string, object>(kvps.Count);
+                var keyValuePairs = new Dictionary<string, object>(kvps.Count);
                 foreach (string key in kvps.Keys)
                 {
-                    keyValuePairs_.Add(key, kvps[key]);
+                    keyValuePairs.Add(key, kvps[key]);
                 }
                 // User keys always fail on collision with common keys here, whatever
                 // CollisionOption is; a user key named app_session_uuid throws
                 // DuplicateKeyException.
-                return OnSerialize(MergeDictionaries(new[] { keyValuePairs_, _commonKvps }, KeyCollisionOption.FailIfExists));
+                return OnSerialize(MergeDictionaries(new[] { keyValuePairs, _commonKvps }, KeyCollisionOption.FailIfExists));
             }
         }
 
