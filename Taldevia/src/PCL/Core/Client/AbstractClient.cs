@@ -87,8 +87,7 @@ namespace Taldevia.PCL.Core.Client
                 {
                 // Callers get a copy, so changing the returned options cannot alter the options
                 // this client and its RestApi were built from.
-                var result = new ClientOptions (_options);
-                return result;
+                return new ClientOptions (_options);
                 }
             }
 
@@ -221,8 +220,7 @@ namespace Taldevia.PCL.Core.Client
                     var jsonResponse = await RestApi.CreateProjectAsync (projectName).ConfigureAwait (false);
                     AbstractClient.Log.Debug ("New project '{0}' created successfully:", projectName);
                     AbstractClient.Log.Debug ("{0}", jsonResponse);
-                    var result = new ProjectInfo (jsonResponse.ProjectId, jsonResponse.ProjectName);
-                    return result;
+                    return new ProjectInfo (jsonResponse.ProjectId, jsonResponse.ProjectName);
                     }
                 catch (Exceptions.AccessDeniedException x) {
                     AbstractClient.Log.Warn ("Failed to create new project '{0}':", projectName);
@@ -288,8 +286,7 @@ namespace Taldevia.PCL.Core.Client
                     var jsonResponse = await RestApi.CreateQueueAsync (topicId.ProjectId, topicId.QueueName).ConfigureAwait (false);
                     AbstractClient.Log.Debug ("New queue '{0}' created successfully:", queueName);
                     AbstractClient.Log.Debug ("{0}", jsonResponse);
-                    var result = new QueueInfo (jsonResponse.QueueId, jsonResponse.QueueName, jsonResponse.ProjectId, jsonResponse.UniqueName);
-                    return result;
+                    return new QueueInfo (jsonResponse.QueueId, jsonResponse.QueueName, jsonResponse.ProjectId, jsonResponse.UniqueName);
                     }
                 catch (Exceptions.AccessDeniedException x) {
                     AbstractClient.Log.Warn ("Failed to create new queue '{0}':", queueName);
@@ -340,8 +337,7 @@ namespace Taldevia.PCL.Core.Client
                 // refused deletion through the caught exceptions.
                 ThrowIf.ParamNull (projectId, nameof (projectId));
                 try {
-                    var result = await RestApi.DeleteProjectAsync (projectId, cancellationToken).ConfigureAwait (false);
-                    return result;
+                    return await RestApi.DeleteProjectAsync (projectId, cancellationToken).ConfigureAwait (false);
                     }
                 catch (Exceptions.AccessDeniedException x) {
                     AbstractClient.Log.Warn ("Failed to delete a project:");
@@ -378,8 +374,7 @@ namespace Taldevia.PCL.Core.Client
                 // This does not require the topic to be bound on this client.
                 var topicId = new TopicId (projectId, queueName);
                 try {
-                    var result = await RestApi.DeleteQueueAsync (topicId.ProjectId, topicId.QueueName, cancellationToken).ConfigureAwait (false);
-                    return result;
+                    return await RestApi.DeleteQueueAsync (topicId.ProjectId, topicId.QueueName, cancellationToken).ConfigureAwait (false);
                     }
                 catch (Exceptions.AccessDeniedException x) {
                     AbstractClient.Log.Warn ("Failed to delete queue:");
@@ -501,8 +496,7 @@ namespace Taldevia.PCL.Core.Client
                     AbstractClient.Log.Debug ("Successfully queried the list of projects:");
                     AbstractClient.Log.Debug ("Responses: [Count={0:#,0}]", jsonResponse.Length);
                     // An empty server response produces an empty collection, not null.
-                    var result = jsonResponse.Select (response => new ProjectInfo (response.ProjectId, response.ProjectName)).AsProjectInfoCollection ();
-                    return result;
+                    return jsonResponse.Select (response => new ProjectInfo (response.ProjectId, response.ProjectName)).AsProjectInfoCollection ();
                     }
                 catch (Exceptions.AccessDeniedException x) {
                     AbstractClient.Log.Warn ("Failed to query the list of projects:");
@@ -546,8 +540,7 @@ namespace Taldevia.PCL.Core.Client
                         }
                     AbstractClient.Log.Debug ("Successfully queried detailed info about a queue:");
                     AbstractClient.Log.Debug ("{0}", jsonResponse);
-                    var result = new QueueInfo (jsonResponse.QueueId, jsonResponse.QueueName, jsonResponse.ProjectId, jsonResponse.UniqueName);
-                    return result;
+                    return new QueueInfo (jsonResponse.QueueId, jsonResponse.QueueName, jsonResponse.ProjectId, jsonResponse.UniqueName);
                     }
                 catch (Exceptions.AccessDeniedException x) {
                     AbstractClient.Log.Warn ("Failed to query detailed info about a queue:");
@@ -591,8 +584,7 @@ namespace Taldevia.PCL.Core.Client
                     AbstractClient.Log.Debug ("Responses: [Count={0:#,0}]", jsonResponse.Length);
                     // Each server entry maps one-to-one to a QueueInfo. No entries produces an
                     // empty collection.
-                    var result = jsonResponse.Select (response => new QueueInfo (response.QueueId, response.QueueName, response.ProjectId, response.UniqueName)).AsQueueInfoCollection ();
-                    return result;
+                    return jsonResponse.Select (response => new QueueInfo (response.QueueId, response.QueueName, response.ProjectId, response.UniqueName)).AsQueueInfoCollection ();
                     }
                 catch (Exceptions.AccessDeniedException x) {
                     AbstractClient.Log.Warn ("Failed to query a project's list of queues:");
@@ -720,8 +712,7 @@ namespace Taldevia.PCL.Core.Client
             {
             // ToString reads Options, which builds a copy each time, and the abstract Paused
             // property. Subclass state must therefore be usable by the time this is called.
-            string result = $"{{AbstractClient: IsDisposed={IsDisposed}, Options={Options}, Paused={Paused}, RestApi={RestApi}, TopicDictionary={TopicDictionary}, UserHasOptedIn={UserHasOptedIn}}}";
-            return result;
+            return $"{{AbstractClient: IsDisposed={IsDisposed}, Options={Options}, Paused={Paused}, RestApi={RestApi}, TopicDictionary={TopicDictionary}, UserHasOptedIn={UserHasOptedIn}}}";
             }
 
         #endregion
@@ -778,21 +769,21 @@ namespace Taldevia.PCL.Core.Client
             // TopicId so each topic receives a single event carrying only its own messages. For
             // example, three messages spread across queues A, A and B become one event for A with
             // two messages and one event for B with one.
-            var topicInfoList = new Dictionary<TopicId, IList<Message>> ();
+            var messagesByTopicId = new Dictionary<TopicId, IList<Message>> ();
             foreach (var message in e.Messages) {
                 // Messages that lack a project ID or a queue name cannot be mapped to a topic, so
                 // they are dropped from the notification.
                 if (message.ProjectId != null && message.QueueName != null) {
                     var topicId = new TopicId (message.ProjectId, message.QueueName);
-                    if (!topicInfoList.ContainsKey (topicId))
-                        topicInfoList.Add (topicId, new List<Message> ());
-                    topicInfoList [topicId].Add (message);
+                    if (!messagesByTopicId.ContainsKey (topicId))
+                        messagesByTopicId.Add (topicId, new List<Message> ());
+                    messagesByTopicId [topicId].Add (message);
                     }
                 }
-            foreach (var topicId in topicInfoList.Keys) {
+            foreach (var topicId in messagesByTopicId.Keys) {
                 var topic = TopicDictionary.Lookup (topicId);
                 // A topic that is not bound on this client is skipped without any error.
-                topic?.RaiseStatusChangedEvent (topicInfoList [topicId]);
+                topic?.RaiseStatusChangedEvent (messagesByTopicId [topicId]);
                 }
             }
 
@@ -803,8 +794,7 @@ namespace Taldevia.PCL.Core.Client
             // The user agent is built from the app name and version in the options. The retry
             // policy from the options is handed to the REST layer, so retries happen there and not
             // in this class.
-            var result = new TaldeviaRestApi (options.ServerUrl, options.ValidationToken, new UserAgent (options.AppName, options.AppVersion), options.RetryPolicy);
-            return result;
+            return new TaldeviaRestApi (options.ServerUrl, options.ValidationToken, new UserAgent (options.AppName, options.AppVersion), options.RetryPolicy);
             }
         }
     }

@@ -186,7 +186,7 @@ namespace Taldevia.PCL.Core.Client.Buffered
             {
                 // Collects the messages marked posted in the loop; only these are reported in the
                 // status event.
-                IList<Message> failedMessages = new List<Message>();
+                IList<Message> postedMessages = new List<Message>();
 
                 lock (((ICollection) _messageQueue).SyncRoot)
                 {
@@ -198,7 +198,7 @@ namespace Taldevia.PCL.Core.Client.Buffered
                         if (message.Status != Message.StatusType.Failed)
                         {
                             message.MarkPosted(ProjectId, QueueName);
-                            failedMessages.Add(message);
+                            postedMessages.Add(message);
                         }
                         _messageQueue.Add(message);
                         // Each message counts as its Content.Length, matching the subtraction in
@@ -212,7 +212,7 @@ namespace Taldevia.PCL.Core.Client.Buffered
                 }
 
                 // Raise event for posted messages if any.
-                if (failedMessages.Count > 0) RaiseStatusChangedEvent(failedMessages);
+                if (postedMessages.Count > 0) RaiseStatusChangedEvent(postedMessages);
 
                 // Tell the consumer thread there's new messages to publish
                 BufferedClient.SignalNewMessagesEvent();
@@ -247,8 +247,7 @@ namespace Taldevia.PCL.Core.Client.Buffered
                 if (x?.PostedOn == null) return 1;
                 if (y?.PostedOn == null) return -1;
 
-                var xDateTime = x.PostedOn.Value;
-                return xDateTime.CompareTo(y.PostedOn.Value);
+                return x.PostedOn.Value.CompareTo(y.PostedOn.Value);
             }
         }
 

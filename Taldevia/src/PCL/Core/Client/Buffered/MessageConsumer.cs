@@ -532,7 +532,7 @@ namespace Taldevia.PCL.Core.Client.Buffered
                             // Time left until the oldest message reaches BatchTimeMsec, at least
                             // 20 ms. Example: limit 1000, oldest 700 ms old, gives 300 ms; already
                             // 1200 ms old gives 20.
-                            var delayMsec = Math.Max(20,
+                            var delayMsec = Math.Max(ClientOptions.MinimumTimerInterval,
                                                      Options.BatchTimeMsec -
                                                      (DateTime.UtcNow - oldestTimestamp).TotalMilliseconds);
                             StartBatchTimeTimer(delayMsec);
@@ -565,7 +565,7 @@ namespace Taldevia.PCL.Core.Client.Buffered
 
         public void Dispose()
         {
-            Dispose(-1);
+            Dispose(Timeout.Infinite);
         }
     }
 }
