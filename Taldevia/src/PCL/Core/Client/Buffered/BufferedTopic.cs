@@ -208,7 +208,7 @@ namespace Taldevia.PCL.Core.Client.Buffered
                     // Re-sorted on every call, so index 0 holds the earliest PostedOn and messages
                     // without one go to the end. List.Sort is not stable, so messages with equal
                     // timestamps may change relative order.
-                    _messageQueue.Sort(OrderByPostedOnDesc.Default);
+                    _messageQueue.Sort(OrderByPostedOnAsc.Default);
                 }
 
                 // Raise event for posted messages if any.
@@ -223,14 +223,14 @@ namespace Taldevia.PCL.Core.Client.Buffered
         /// Orders by PostedOn ascending, placing null messages or messages with no PostedOn after
         /// those that have one.
         /// </summary>
-        private sealed class OrderByPostedOnDesc : IComparer<Message>
+        private sealed class OrderByPostedOnAsc : IComparer<Message>
         {
-            public static OrderByPostedOnDesc Default => InstanceHolder.Value;
+            public static OrderByPostedOnAsc Default => InstanceHolder.Value;
 
             /// <summary>
             /// Lazy creates one shared comparer on first use, and is thread-safe by default.
             /// </summary>
-            private static readonly Lazy<OrderByPostedOnDesc> InstanceHolder = new Lazy<OrderByPostedOnDesc>(() => new OrderByPostedOnDesc());
+            private static readonly Lazy<OrderByPostedOnAsc> InstanceHolder = new Lazy<OrderByPostedOnAsc>(() => new OrderByPostedOnAsc());
 
             public int Compare(Message x, Message y)
             {
