@@ -97,12 +97,12 @@ namespace Taldevia.PCL.Core.Client
         }
 
         /// <summary>Occurs when the number of messages in the queue is changing. The number of messages in the queue is change
-        /// by certain API calls of this <see cref="TopicSharp"/>, or when other clients calll the Taldevia API. The number of 
+        /// by certain API calls of this <see cref="AbstractTopic"/>, or when other clients calll the Taldevia API. The number of 
         /// messages may stay the same, or change to zero, or be inclusively between zero and the current number of
         /// messages.</summary>
         public event EventHandler<RestApi.StatusChangedEventArgs> StatusChanged;
         protected AbstractClient Client { get { return _client; } }
-        /// <summary>Gets the user-defined headers this <see cref="TopicSharp"/> will use on the next post messages call.
+        /// <summary>Gets the user-defined headers this <see cref="AbstractTopic"/> will use on the next post messages call.
         /// To modify these, use <see cref="AddHeader(string, string)" />, <see cref="RemoveHeader(string)" />, and <see cref="ClearHeaders()"/>.</summary>
         public IDictionary<string, string> Headers { get { return new ReadOnlyDictionary<string,string>(_headers); } }
         /// <summary>
@@ -110,13 +110,13 @@ namespace Taldevia.PCL.Core.Client
         /// queue.
         /// </summary>
         internal TopicId Id { get { return _id; } }
-        /// <summary>Gets a value indicating if this <see cref="TopicSharp"/> has been disposed.</summary>
+        /// <summary>Gets a value indicating if this <see cref="AbstractTopic"/> has been disposed.</summary>
         protected bool IsDisposed { get; private set; }
         /// <summary>Gets the media type of the messages in this topic.</summary>
         public RestApi.Media.MessageFormat MessageFormat { get { return _messageFormat; } }
-        /// <summary>Gets the ProjectId of this topic, see <see cref="TopicSharp(string, string, ClientSharp)"/>.</summary>
+        /// <summary>Gets the ProjectId of this topic, see <see cref="AbstractTopic(TopicId, AbstractClient, RestApi.Media.MessageFormat)"/>.</summary>
         public string ProjectId { get { return Id.ProjectId; } }
-        /// <summary>Gets the name of the topic referred to by this <see cref="TopicSharp"/>.</summary>
+        /// <summary>Gets the name of the topic referred to by this <see cref="AbstractTopic"/>.</summary>
         public string QueueName { get { return Id.QueueName; } }
 
         protected AbstractTopic(TopicId topicId, AbstractClient taldeviaClient, RestApi.Media.MessageFormat messageFormat)
