@@ -52,7 +52,7 @@ namespace Taldevia.PCL.Tracking
 
         public bool IsTrackingEnabled => IsStarted && !IsStopped && !_userPaused && _client.UserHasOptedIn;
 
-        public Task<bool> FlushAsync(int timeoutMsec = 10000, CancellationToken cancellationToken = default(CancellationToken))
+        public Task<bool> FlushAsync(int timeoutMsec = Constants.DefaultApiTimeout, CancellationToken cancellationToken = default(CancellationToken))
         {
             using (Log.DebugMethod($"timeoutMsec={timeoutMsec}"))
             {
@@ -115,7 +115,7 @@ namespace Taldevia.PCL.Tracking
             }
         }
 
-        public async Task ShutdownAsync(int timeoutMsec = 10000, CancellationToken cancellationToken = default(CancellationToken))
+        public async Task ShutdownAsync(int timeoutMsec = Constants.DefaultApiTimeout, CancellationToken cancellationToken = default(CancellationToken))
         {
             using (Log.DebugMethod($"timeoutMsec={timeoutMsec}"))
             {

@@ -31,7 +31,7 @@ namespace Taldevia.PCL.Tracking
         /// timeoutMsec is in milliseconds, 10000 being ten seconds; the bool reports whether the
         /// flush completed.
         /// </summary>
-        Task<bool> FlushAsync(int timeoutMsec = 10000, CancellationToken cancellationToken = default(CancellationToken));
+        Task<bool> FlushAsync(int timeoutMsec = Common.Constants.DefaultApiTimeout, CancellationToken cancellationToken = default(CancellationToken));
 
         Task<bool> GetUserOptInAsync();
 
@@ -46,7 +46,7 @@ namespace Taldevia.PCL.Tracking
         Task SetUserOptInAsync(bool userHasOptedIn);
 
         /// <summary>The "end" of a session, just prior to closing the app. This performs a final flush and session termination.</summary>
-        Task ShutdownAsync(int timeoutMsec = 10000, CancellationToken cancellationToken = default(CancellationToken));
+        Task ShutdownAsync(int timeoutMsec = Common.Constants.DefaultApiTimeout, CancellationToken cancellationToken = default(CancellationToken));
 
         /// <summary>
         /// Two overloads differ only in where nativeVersion sits; keep their behaviour in step when
