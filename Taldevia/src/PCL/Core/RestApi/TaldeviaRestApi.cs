@@ -378,11 +378,11 @@ namespace Taldevia.PCL.Core.RestApi
                     var endpoint = new Uri("/projects/" + Uri.EscapeDataString(projectId) + "/queues",
                         UriKind.Relative);
                     // The body is the serialized CreateQueueRequest carrying only the queue name.
-                    var createProjectRequest =
+                    var createQueueRequest =
                         JsonConvert.SerializeObject(new CreateQueueRequest {QueueName = queueName});
                     var httpResponse = await
                         RetryPolicy.ExecuteAsync(
-                            () => _httpClient.PostAsync(endpoint, createProjectRequest, cancellationToken: cancellationToken),
+                            () => _httpClient.PostAsync(endpoint, createQueueRequest, cancellationToken: cancellationToken),
                             cancellationToken);
                     json = httpResponse.ResponseData;
                 }
@@ -959,7 +959,7 @@ namespace Taldevia.PCL.Core.RestApi
                 // An empty list still goes through: the payload has an empty Bodies array, and the
                 // status events are skipped because there are no messages to report.
                 var count = messages.Count;
-                var rbm = new MessageBodies {Bodies = new MessageBody[count]};
+                var messageBodies = new MessageBodies {Bodies = new MessageBody[count]};
                 for (var cnt = 0; cnt < count; cnt++)
                 {
                     dbg += messages[cnt].Content;
@@ -974,7 +974,7 @@ namespace Taldevia.PCL.Core.RestApi
                     // Each body begins with a header of the form =?media_type:<media
                     // type><optional subtype>?= and then the content; the media type comes from
                     // the message format and the subtype from the encoding scheme.
-                    rbm.Bodies[cnt] = new MessageBody
+                    messageBodies.Bodies[cnt] = new MessageBody
                     {
                         Body = "=?media_type:" + messageFormat.ToMediaType()
                     };
@@ -986,21 +986,21 @@ namespace Taldevia.PCL.Core.RestApi
                     // between =?media_type: and ?=.
                     if (encodingScheme != EncodingScheme.None)
                     {
-                        rbm.Bodies[cnt].Body += encodingScheme.ToMediaSubtype();
+                        messageBodies.Bodies[cnt].Body += encodingScheme.ToMediaSubtype();
                     }
-                    rbm.Bodies[cnt].Body += "?=";
+                    messageBodies.Bodies[cnt].Body += "?=";
 
                     // Unencoded bodies append the Message object, converted through its string
                     // form, while encoded bodies pass the Content text through MessageEncoder.
                     if (encodingScheme == EncodingScheme.None)
-                        rbm.Bodies[cnt].Body += message;
+                        messageBodies.Bodies[cnt].Body += message;
                     else
-                        rbm.Bodies[cnt].Body += MessageEncoder.EncodeMessage(encodingScheme, message.Content);
+                        messageBodies.Bodies[cnt].Body += MessageEncoder.EncodeMessage(encodingScheme, message.Content);
                 }
 
                 // All bodies are serialized together, so the whole batch goes out as one request
                 // body.
-                var body = JsonConvert.SerializeObject(rbm);
+                var body = JsonConvert.SerializeObject(messageBodies);
 
                 // response stays null unless the reply is deserialized, and the finally block uses
                 // that to tell success from any failure. pmrError stays "unknown" unless a server
@@ -1139,10 +1139,10 @@ namespace Taldevia.PCL.Core.RestApi
         {
             // Copying the delegate to a local keeps the null check and the call on the same
             // subscriber list, even if handlers are removed on another thread in between.
-            var evh = StatusChanged;
+            var handler = StatusChanged;
 
             // No event is raised when nobody has subscribed or when the batch is empty.
-            if (evh == null || !messages.Any())
+            if (handler == null || !messages.Any())
                 return;
 
             using (Log.DebugScope(string.Format("RestApi raising StatusChanged event on {0} message(s)", messages.Count)))
@@ -1151,7 +1151,7 @@ namespace Taldevia.PCL.Core.RestApi
                 {
                     // All messages go in a single event args object, so one handler call covers
                     // the whole batch.
-                    evh(this, new StatusChangedEventArgs(messages));
+                    handler(this, new StatusChangedEventArgs(messages));
                 }
                 catch (Exception exception)
                 {

@@ -215,15 +215,15 @@ namespace Taldevia.PCL.Core.RestApi.Communication
                 // 4 and description "Access denied." even when the status code says success.
                 if (m.Success)
                 {
-                    int num;
+                    int errorNumber;
                     // Only numbers defined in ServerError are mapped. An undefined number, or one
                     // too big for int, falls through to the plain status check below.
-                    if (int.TryParse(m.Groups["errorNum"].Value, out num) && Enum.IsDefined(typeof(ServerError), num)
+                    if (int.TryParse(m.Groups["errorNum"].Value, out errorNumber) && Enum.IsDefined(typeof(ServerError), errorNumber)
                         )
                     {
-                        ServerError enumVal = (ServerError)(int)num;
+                        ServerError errorCode = (ServerError)errorNumber;
                         var desc = m.Groups["description"].Value;
-                        throw new ServerErrorException(enumVal, desc, new HttpRequestExceptionWithStatus(responseMessage.StatusCode, $"Response status code does not indicate success: {responseMessage.StatusCode} ({responseMessage.ReasonPhrase})"));
+                        throw new ServerErrorException(errorCode, desc, new HttpRequestExceptionWithStatus(responseMessage.StatusCode, $"Response status code does not indicate success: {responseMessage.StatusCode} ({responseMessage.ReasonPhrase})"));
                     }
                 }
 
@@ -366,14 +366,14 @@ namespace Taldevia.PCL.Core.RestApi.Communication
                 Log.Data(s);
                 if (BaseUrl.IsFile)
                 {
-                    var x = string.Empty;
+                    var headerText = string.Empty;
                     // The file target gets the header text, including the values, written together
                     // with the body.
-                    x = hc.DefaultRequestHeaders.Aggregate(x, (current, h) => current + " {" + h.Key + "=" + string.Join(",", h.Value) + "}");
+                    headerText = hc.DefaultRequestHeaders.Aggregate(headerText, (current, h) => current + " {" + h.Key + "=" + string.Join(",", h.Value) + "}");
                     if (headers != null && headers.Count > 0)
-                        x = headers.Aggregate(x, (current, h) => current + " {" + h.Key + "=" + h.Value + "}");
+                        headerText = headers.Aggregate(headerText, (current, h) => current + " {" + h.Key + "=" + h.Value + "}");
 
-                    FilePayloadWriter.WriteToFile(BaseUrl, x, body);
+                    FilePayloadWriter.WriteToFile(BaseUrl, headerText, body);
                     // The file path has no real server. A fixed 201 reply with a small JSON body
                     // lets it pass GetContentOrThrowAsync as a success.
                     rm = new HttpResponseMessage(HttpStatusCode.Created);

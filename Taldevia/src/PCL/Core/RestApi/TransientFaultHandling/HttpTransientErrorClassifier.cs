@@ -22,7 +22,7 @@ namespace Taldevia.PCL.Core.RestApi.TransientFaultHandling
 			{
 				var status = (int)withStatus.StatusCode;
 				return status >= 500 || withStatus.StatusCode == HttpStatusCode.RequestTimeout ||
-					status == 429;
+					withStatus.StatusCode == HttpStatusCode.TooManyRequests;
 			}
 			return ex is HttpRequestException || ex is WebException || ex is TaskCanceledException;
 		}
