@@ -17,7 +17,7 @@ namespace Taldevia.PCL.Eventing
         /// ECMAScript mode limits [a-z] and [0-9] to ASCII. The version needs its dot, and a
         /// hyphenated form name like the one in the error message does not match [a-z]+.
         /// </summary>
-        private static readonly Regex RgxValidMoniker = new Regex("^x-[a-z]+_[a-z]+_form_[a-z]+(_[a-z]+)?/[0-9]+\\.[0-9]+$", System.Text.RegularExpressions.RegexOptions.ECMAScript);
+        private static readonly Regex RgxValidMoniker = new Regex("^x-[a-z]+_[a-z]+_form_[a-z]+(_[a-z]+)?/[0-9]+\\.[0-9]+$", RegexOpts);
 
         /// <summary>
         /// The schema name and version number can be combined in this class since they only define 
