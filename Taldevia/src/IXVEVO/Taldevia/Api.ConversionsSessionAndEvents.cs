@@ -269,8 +269,7 @@ namespace IXVEVO.Taldevia
                 try
                 {
                     // The stored flags are returned as a single bool here.
-                    var userHasOptedIn = EventManager.GetUserOptInFlags();
-                    return userHasOptedIn;
+                    return EventManager.GetUserOptInFlags();
                 }
                 catch (Exception e) { ReportException(e); }
                 // Reached only when reading the flags threw. A failure is reported and read as

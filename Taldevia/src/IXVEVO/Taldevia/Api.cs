@@ -79,12 +79,12 @@ namespace IXVEVO.Taldevia
         /// </summary>
         private static bool ReportError(string errorType, string detail, string funcName, string filename, int lineNum)
         {
-            var s = string.Format("{0} in {1}: {2}. {3}({4})", errorType, funcName, detail, filename, lineNum);
+            var message = string.Format("{0} in {1}: {2}. {3}({4})", errorType, funcName, detail, filename, lineNum);
 
             // This dereferences OsSpecificGlobal.Instance, so reporting needs the internal
             // constructor to have stored the platform services first; otherwise the report itself
             // throws.
-            Log.Error("{0}: {1}", OsSpecificGlobal.Instance.GetExecutableName(), s);
+            Log.Error("{0}: {1}", OsSpecificGlobal.Instance.GetExecutableName(), message);
 
             // With a debugger attached, every reported error, validation failures included, stops
             // execution here; without one the method only logs and returns.

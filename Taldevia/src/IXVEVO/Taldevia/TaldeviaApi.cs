@@ -1111,10 +1111,10 @@ namespace IXVEVO.Taldevia
                     // null task; the "as" cast also yields null when the task was started by a
                     // different kind of initiation, and both cases are reported as the same
                     // validation error instead of throwing.
-                    var s_task = taskHandle.InitiatedEventingTask as EventingTasks.SwInstallTask;
+                    var task = taskHandle.InitiatedEventingTask as EventingTasks.SwInstallTask;
                     // A null task does not stop the remaining checks, so every bad argument is
                     // reported in one pass rather than only the first.
-                    if (s_task == null)
+                    if (task == null)
                         validatedArgs &= ReportValidationErr("null or invalid taskHandle arg");
 
                     // Each validation call reports its own failure and returns false; combining
@@ -1142,14 +1142,14 @@ namespace IXVEVO.Taldevia
                     {
                         // Assertion: Safe to cast non-null 'taskHandle.EventTask' after previous checks.
 
-                        var s_details = new EventingTasks.SwInstallTaskDetails(ToInternal(installerType), name, version);
+                        var details = new EventingTasks.SwInstallTaskDetails(ToInternal(installerType), name, version);
                         // The completion event is built from the same task object that produced
                         // the initiated event, which ties the two events together.
-                        var s_event = s_task.Completed(taskResult, s_details);
+                        var completedEvent = task.Completed(taskResult, details);
 
                         // Awaiting the post means an exception thrown by the tracker is caught by
                         // the outer handler rather than lost on an unobserved task.
-                        await AutoTracker.Instance.PostEventAsync(s_event, null, null);
+                        await AutoTracker.Instance.PostEventAsync(completedEvent, null, null);
 
                         // Rely on garbage collection to dispose 'details' object once it falls out of scope.
                     }
@@ -1157,7 +1157,7 @@ namespace IXVEVO.Taldevia
                     // This clears only the local copy of the struct, because the handle is passed
                     // by value; the caller's handle still refers to the task.
                     taskHandle.InitiatedEventingTask = null; // all done with task.
-                    s_task = null;
+                    task = null;
                 } // parameter logging
             }
             catch (Exception e)
@@ -1182,7 +1182,7 @@ namespace IXVEVO.Taldevia
             // A default handle is the failure result: validation failure or an exception returns a
             // handle whose task is null, and passing that handle to the completion method is then
             // reported as invalid.
-            var res = default(SoftwareInstallTaskHandle);
+            var handle = default(SoftwareInstallTaskHandle);
 
             // Like the completion method, this swallows all exceptions, so callers must tell
             // success apart by the handle rather than by catching.
@@ -1211,23 +1211,23 @@ namespace IXVEVO.Taldevia
 
                         // The task is a SwInstallTask, which is the exact type the completion
                         // method's cast requires.
-                        var s_task = new EventingTasks.SwInstallTask(context);
+                        var task = new EventingTasks.SwInstallTask(context);
 
                         // The initiated event comes from the same task object that the handle will
                         // hold.
-                        var s_event = s_task.Initiated();
+                        var initiatedEvent = task.Initiated();
 
                         // The handle is filled in only after the post completes, so if posting
                         // throws, the caller gets the default, null-task handle.
-                        await AutoTracker.Instance.PostEventAsync(s_event, null, null);
+                        await AutoTracker.Instance.PostEventAsync(initiatedEvent, null, null);
 
                         // return the non-null handle assuming valid params.
-                        res.InitiatedEventingTask = s_task;
+                        handle.InitiatedEventingTask = task;
 
                         // Clearing the locals has no effect on the returned handle, which already
                         // holds its own reference to the task.
-                        s_task = null;
-                        s_event = null;
+                        task = null;
+                        initiatedEvent = null;
                     }
                 }
             }
@@ -1238,7 +1238,7 @@ namespace IXVEVO.Taldevia
 
             // The handle is returned whether or not an event was posted; a null task inside it
             // signals that nothing was recorded.
-            return res;
+            return handle;
         }
 
         #endregion // Methods: SoftwareInstallInitiatedAsync
