@@ -204,10 +204,10 @@ namespace Taldevia
 				try
 				{
 					// get printer q info
-					IList<IDictionary<string, string>> pcSPQInfoCurQInfoList = await OsSpecificGlobal.Instance.GetPcSysPrintQueueInfoAsync();
+					IList<IDictionary<string, string>> queueInfoList = await OsSpecificGlobal.Instance.GetPcSysPrintQueueInfoAsync();
 
 					// for each q info, send artifact	
-					foreach (IDictionary<string, string> dict in pcSPQInfoCurQInfoList)
+					foreach (IDictionary<string, string> dict in queueInfoList)
 					{
 						// Each queue's dictionary is posted as its own artifact, so an empty queue
 						// list posts nothing.
